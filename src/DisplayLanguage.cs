@@ -1,0 +1,34 @@
+using UnityEngine;
+using UnityEngine.UI;
+
+public class DisplayLanguage : MonoBehaviour 
+{
+	public Text txtLangName;
+	public Toggle tgl;
+	public Image imgFlag;
+
+	public void DisplayLanguageData(string name, ToggleGroup tglGroup)
+	{
+		txtLangName.text = Utils.GetLanguageName(name);
+
+		tgl.group = tglGroup;
+
+		// Only the language equal to defaultLang starts on; the toggle group keeps one selected.
+		if (name == LangaugeList.defaultLang)
+		{
+			tgl.isOn = true;
+		}
+
+		else
+		{
+			tgl.isOn = false;
+		}
+
+		// The toggle's object name holds the language code, so the chosen language can be read
+		// from it.
+		tgl.name = name;
+
+		// The flag sprite is read from Resources/Flags by the code itself.
+		imgFlag.sprite = Resources.Load<Sprite>("Flags/" + name);
+	}
+}

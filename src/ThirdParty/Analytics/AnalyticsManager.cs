@@ -1,0 +1,67 @@
+using System;
+using Assets.Scripts.Api;
+using UnityEngine;
+using ThirdParty.Facebook;
+using ThirdParty.Analytics.AdjustSDK;
+
+namespace ThirdParty.Analytics
+{
+    public class AnalyticsManager : MonoBehaviour
+    {
+        private static AnalyticsManager _instance;
+        public static AnalyticsManager Instance
+        {
+            get
+            {
+                if (_instance == null)
+                {
+                    _instance = new GameObject("_AnalyticsManager").AddComponent<AnalyticsManager>();
+                    // Survives scene loads, and so do the tracker objects parented under it.
+                    DontDestroyOnLoad(_instance.gameObject);
+                }
+                return _instance;
+            }
+        }
+
+        public void Init()
+        {
+            AdjustManager.SharedInstance.Init();
+        }
+
+        public void TrackContentEvent(string contentName, string contentDescription = "")
+        {
+            FBManager.Instance.LogContentViewedEvent(contentName, contentDescription);
+        }
+
+        public void TrackCrossPromoEvent(string eventName)
+        {
+            // The same name serves as the content name and the Adjust token, so it must be a valid
+            // token.
+            TrackContentEvent(eventName, String.Empty);
+            AdjustManager.SharedInstance.TrackEvent(eventName);
+        }
+
+        public void TrackIAPEvent(double price, string currency, string productID)
+        {
+            // The round trip through text in the current culture turns the double into a float,
+            // e.g. 4.99 becomes the float nearest 4.99.
+            FBManager.Instance.LogPurchaeEvent(float.Parse(price.ToString()), currency, productID);
+            AdjustManager.SharedInstance.TrackPurchaseEvent(price, currency);
+        }
+
+        public void TrackCustomServerEvent(string pUserId, string pLocation,string pAdType,string pAdMediator)
+        {
+       
+        }
+   
+
+        [Serializable]
+        public class InputParams
+        {
+            public string userId;
+            public string location;
+            public string adType;
+            public string adMediator;
+        }
+    }
+}
