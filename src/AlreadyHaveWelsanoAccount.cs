@@ -1,6 +1,5 @@
 using Assets.Scripts.Api;
 using Assets.Scripts.Helpers;
-using Data_Models.users;
 using ThirdParty.Facebook;
 using UnityEngine;
 using UnityEngine.UI;
@@ -88,7 +87,7 @@ public class AlreadyHaveWelsanoAccount : MonoBehaviour
 
     private void _SignInWithObrorelAccount(string _email, string _pwd)
     {
-        LoadingPanel.instance.EnableDisableObject(true, showLogo: true);
+        LoadingPanel.instance.EnableDisableObject(true, shouldUIBlock: true);
 
         var requestData = new CSRequestHelper
         {
@@ -160,7 +159,7 @@ public class AlreadyHaveWelsanoAccount : MonoBehaviour
     private void _LoginUserWithFB(string accToken, string fbID, string fbEmail, string fbUsername)
     {
         // Facebook login shows the loading panel without the logo, unlike email sign-in.
-        LoadingPanel.instance.EnableDisableObject(true, showLogo: false);
+        LoadingPanel.instance.EnableDisableObject(true, shouldUIBlock: false);
 
         var requestData = new CSRequestHelper
         {
@@ -179,7 +178,7 @@ public class AlreadyHaveWelsanoAccount : MonoBehaviour
         };
 
         ClientServerManager.SendServerCall(requestData, delegate (string response) {
-            LoadingPanel.instance.EnableDisableObject(false, showLogo: false);
+            LoadingPanel.instance.EnableDisableObject(false, shouldUIBlock: false);
 
             var apiResponse = JsonUtility.FromJson<LoginResponse.RootObject>(response);
             if (GameManager.Instance.getGameData().SetLoggedState(apiResponse))
@@ -189,7 +188,7 @@ public class AlreadyHaveWelsanoAccount : MonoBehaviour
 					
                 // A successful Facebook login goes straight to the chapter scene, not back to My
                 // Account.
-                GameManager.Instance.SwitchTo(Scene.CHAPTER, 0, string.Empty, string.Empty);
+                GameManager.Instance.SwitchTo(GameManager.GAMESTATE_CHAPTERS, 0, string.Empty, string.Empty);
                 EnableDisableObject(false);
             }
             else if (GameManager.Instance.Response_HasErrors(apiResponse))

@@ -225,7 +225,7 @@ public class ChapterScreen : MonoBehaviour
 
 	void StartChapter()
 	{
-        GameManager.Instance.SwitchTo(Scene.GAMEPLAY, currentChapterId, currentChapterData.slug, currentChapterData.title);
+        GameManager.Instance.SwitchTo(GameManager.GAMESTATE_CHAPTER_TITLE, currentChapterId, currentChapterData.slug, currentChapterData.title);
         AudioManager.Instance.PlayGamePlayMusic();
     }
 

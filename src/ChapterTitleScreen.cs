@@ -149,7 +149,7 @@ public class ChapterTitleScreen : MonoBehaviour
 
 	void BackEvent()
 	{
-		GameManager.Instance.SwitchTo(__Screens.ChapterList, 0, string.Empty, string.Empty);
+		GameManager.Instance.SwitchTo(GameManager.GAMESTATE_CHAPTERS, 0, string.Empty, string.Empty);
 	}
 
 
@@ -221,7 +221,7 @@ public class ChapterTitleScreen : MonoBehaviour
 		// Skips the switch if the screen was hidden while the Invoke was pending.
 		if (gameObject.activeSelf)
 		{
-			GameManager.Instance.SwitchTo(__Screens.Game_Play, currentChapterId, sTitle, textDesc.text);
+			GameManager.Instance.SwitchTo(GameManager.GAMESTATE_INGAMEPLAY, currentChapterId, sTitle, textDesc.text);
 		}
 	}
 

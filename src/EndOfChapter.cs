@@ -32,7 +32,7 @@ public class EndOfChapter : MonoBehaviour
     public void OnChapterEnded()
     {
         //rewardText Initialization:
-        EVSAZOLogic.BigConfigResponse.RootObject config = GameManager.Instance.getGameData().GetBigConfig();
+        ConfigBig.RootObject config = GameManager.Instance.getGameData().GetBigConfig();
         string text = LocalizationManager.SharedInstance.GetValueForKey("WATCH_VIDEO_CHAPTER_END", false).Replace("{{ pa }}", config.payload.game.ux.plugins.rewards.gameplay.chapter.ToString());
         rewardText.text = text;
         // The dialog appears 2 seconds after the chapter ends, not right away.
@@ -141,9 +141,9 @@ public class EndOfChapter : MonoBehaviour
     void LoadNextChapter()
     {
         if (nextChapterValue == -1)
-            GameManager.Instance.SwitchTo(__Screens.ChapterList, 0, string.Empty, string.Empty);
+            GameManager.Instance.SwitchTo(GameManager.GAMESTATE_CHAPTERS, 0, string.Empty, string.Empty);
         else
-            GameManager.Instance.SwitchTo(__Screens.ChapterTitleScreen, nextChapterValue, string.Empty, string.Empty);
+            GameManager.Instance.SwitchTo(GameManager.GAMESTATE_CHAPTER_TITLE, nextChapterValue, string.Empty, string.Empty);
 
     }
 

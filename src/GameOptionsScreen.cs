@@ -1,20 +1,13 @@
 using Assets.Scripts.Api;
-using Assets.Scripts.Controllers;
-using Assets.Scripts.Factories;
 using Assets.Scripts.Helpers;
-using Assets.Scripts.Model;
 using OldMoatGames;
 using Proyecto26;
 using UnityEngine;
 using UnityEngine.UI;
-using static poco.AuthDisplayNamePopupRootObject;
 using static poco.BaseRootObject;
-using static poco.GameDeleteRootObject;
-using static poco.GameSaveRootObject;
 using ThirdParty.Analytics;
 using DG.Tweening;
 using Facebook.Unity;
-using Assets.Scripts.Configuration;
 using UnityEngine.EventSystems;
 using ThirdParty.IAP;
 
@@ -83,7 +76,7 @@ public class GameOptionsScreen : MonoBehaviour
     public void ExitTheGameClickEvent()
 	{
         CloseTheScreenClickEvent();
-        GameManager.Instance.SwitchTo(ScreenManager.Screen.TITLE);
+        GameManager.Instance.SwitchTo(GameManager.GAMESTATE_TITLE);
         PromoteGame.instance.DisplayPromoteData();
         AudioManager.Instance.PlayBackgroundMusic();
     }

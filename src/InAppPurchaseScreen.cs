@@ -1,6 +1,4 @@
 using Assets.Scripts.Api;
-using Assets.Scripts.Config;
-using Assets.Scripts.Factories;
 using Assets.Scripts.Helpers;
 using Proyecto26;
 using System;
@@ -8,10 +6,8 @@ using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using UnityEngine;
-using UnityEngine.Networking;
 using UnityEngine.UI;
 using static poco.BaseRootObject;
-using static RestApi.RestApiSchema.HTTPSuccessInfo;
 using ThirdParty.IAP;
 using ThirdParty.Analytics;
 using ThirdParty.Mediation;

@@ -1,14 +1,10 @@
 using Assets.Scripts.Api;
-using Assets.Scripts.Config;
-using Assets.Scripts.Factories;
 using Assets.Scripts.Helpers;
 using Proyecto26;
 using System;
 using UnityEngine;
-using UnityEngine.Networking;
 using UnityEngine.UI;
 using static poco.BaseRootObject;
-using static RestApi.RestApiSchema.HTTPSuccessInfo;
 
 #pragma warning disable CS0618, CS0109, CS0008, CS0105, CS0169, CS0414
 

@@ -1,7 +1,4 @@
 using Assets.Scripts.Api;
-using Assets.Scripts.Config;
-using Assets.Scripts.Controllers;
-using Assets.Scripts.Factories;
 using Assets.Scripts.Helpers;
 using Proyecto26;
 using System;
@@ -10,7 +7,6 @@ using System.Linq;
 using UnityEngine;
 using UnityEngine.UI;
 using static poco.BaseRootObject;
-using static RestApi.RestApiSchema.HTTPSuccessInfo;
 using poco;
 
 #pragma warning disable CS0618, CS0109, CS0008, CS0105, CS0169, CS0414
@@ -116,7 +112,7 @@ public class LanguageScreen : MonoBehaviour
                 // as well.
                 MyAccountScreen.instance.CloseFromLanguageScreen();
             }
-            GameManager.Instance.SwitchTo(ScreenManager.Screen.CHAPTER);
+            GameManager.Instance.SwitchTo(GameManager.GAMESTATE_CHAPTERS);
             ResetData();
             EnableDisableObject(false);
         }

@@ -1,4 +1,3 @@
-using Assets.Scripts.Config;
 using OldMoatGames;
 using UnityEngine;
 using UnityEngine.UI;

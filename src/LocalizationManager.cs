@@ -1,7 +1,6 @@
 using System.Collections.Generic;
 using UnityEngine;
 using Newtonsoft.Json;
-using UnityEngine.SceneManagement;
 
 public class LocalizationManager : MonoBehaviour
 {

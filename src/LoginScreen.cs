@@ -127,7 +127,7 @@ public class LoginScreen : MonoBehaviour
             // has at least one error, and then only the first error is shown.
             if (GameManager.Instance.getGameData().SetLoggedState(loginResponse))
             {                
-                GameManager.Instance.SwitchTo(SceneType.Home);
+                GameManager.Instance.SwitchTo(GameManager.GAMESTATE_CHAPTERS);
                 EnableDisableObject(false); 
                 // The typed credentials are cleared only after a successful login, so a failed
                 // attempt keeps them for a retry.
@@ -217,7 +217,7 @@ public class LoginScreen : MonoBehaviour
             LoginResponse.RootObject loginResponse = JsonUtility.FromJson<LoginResponse.RootObject>(response);
             if (GameManager.Instance.getGameData().SetLoggedState(loginResponse))
             {
-                GameManager.Instance.SwitchTo(SceneType.Home);
+                GameManager.Instance.SwitchTo(GameManager.GAMESTATE_CHAPTERS);
                 EnableDisableObject(false);   
             }
             else

@@ -1,7 +1,6 @@
 using Assets.Scripts.Api;
 using Assets.Scripts.Helpers;
 using DG.Tweening;
-using RDG;
 using UnityEngine;
 using UnityEngine.UI;
 

@@ -289,7 +289,7 @@ public class MyAccountScreen : MonoBehaviour
         GameManager.Instance.getGameData().ResetPersistentUser(false);
         ThirdParty.Facebook.FBManager.Instance.LogoutUser();
         ActionEvents.LogoutPlayer();
-        GameManager.Instance.SwitchTo(SceneType.Login);        
+        GameManager.Instance.SwitchTo(GameManager.GAMESTATE_TITLE);        
     }
     public void CustomInit()
     {

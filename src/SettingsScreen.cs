@@ -2,13 +2,8 @@ using DG.Tweening;
 using UnityEngine;
 using UnityEngine.UI;
 using Assets.Scripts.Api;
-using Assets.Scripts.Games;
 using Assets.Scripts.Helpers;
-using Assets.Scripts.Managers;
-using Assets.Scripts.Models;
 using UnityEngine.Events;
-using Assets.Scripts.Utils;
-using Assets.Scripts.Models.Responses;
 using ThirdParty.Facebook;
 
 /// <summary>
@@ -136,7 +131,7 @@ public class SettingsScreen : MonoBehaviour
     GameManager.Instance.getGameData().ResetPersistentUser(true);
     FBManager.Instance.LogoutUser();
     ActionEvents.LogoutPlayer();
-    GameManager.Instance.SwitchTo(ScreenID.MainMenu, iTween.EaseType.easeInQuad, "", "");
+    GameManager.Instance.SwitchTo(GameManager.GAMESTATE_TITLE, 0, "", "");
   }
 
   public void EnableMusicClickEvent()

@@ -4,10 +4,6 @@ using UnityEngine;
 using UnityEngine.UI;
 using Assets.Scripts.Api;
 using Assets.Scripts.Helpers;
-using Assets.Scripts.Managers;
-using Assets.Scripts.Models;
-using Assets.Scripts.Models.Responses;
-using Texts = LocalizationManager.Texts;
 using ThirdParty.Facebook;
 using UnityEngine.Events;
 
@@ -260,7 +256,7 @@ public class SignupWelsanoAccount : MonoBehaviour
 
         GameManager.Instance.UpdateSessionAdsData(_responseObject.session.ads);
 
-        GameManager.Instance.SwitchTo(ScreenID.Loader, iTween.EaseType.easeInQuad, "", "");
+        GameManager.Instance.SwitchTo(GameManager.GAMESTATE_CHAPTERS, 0, "", "");
         EnableDisableObject(false);
       }
       else

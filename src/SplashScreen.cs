@@ -6,9 +6,6 @@ using UnityEngine.Events;
 using UnityEngine.UI;
 using Assets.Scripts.Api;
 using Assets.Scripts.Helpers;
-using Assets.Scripts.Managers;
-using Assets.Scripts.Models;
-using Texts = LocalizationManager.Texts;
 
 /// <summary>
 /// Splash screen that loads the remote big configuration and decides between the loader and
@@ -72,12 +69,12 @@ public class SplashScreen : MonoBehaviour
       CrossPromoInterstitial.LoadInterstitial();
       LoadingPanel.instance.EnableDisableObject(true, false);
       LoadingPanel.instance.EnableSplashBackground(true);
-      GameManager.Instance.SwitchTo(ScreenID.Loader, iTween.EaseType.easeInOutQuad, "", "");
+      GameManager.Instance.SwitchTo(GameManager.GAMESTATE_CHAPTERS, 2, "", "");
     }
     else
     {
       SocialManager.SharedInstance.AuthenticateUser();
-      GameManager.Instance.SwitchTo(ScreenID.Authentication, iTween.EaseType.easeInQuad, "", "");
+      GameManager.Instance.SwitchTo(GameManager.GAMESTATE_TITLE, 0, "", "");
     }
   }
 

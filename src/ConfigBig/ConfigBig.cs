@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 
 namespace ConfigBig {
     /// <summary>
@@ -364,5 +365,270 @@ namespace ConfigBig {
     {
         public Narrative narrative;
         public Npc npc;
+    }
+
+    /// <summary>
+    /// Energy2 sits under Player.energy; Energy itself is the enable switch of another section.
+    /// </summary>
+    [Serializable]
+    public class Energy2
+    {
+        public int daily;
+    }
+
+    [Serializable]
+    public class Player
+    {
+        public Energy2 energy;
+    }
+
+    /// <summary>
+    /// availables pairs each code with its name; items lists the codes in the same order.
+    /// </summary>
+    [Serializable]
+    public class Languages
+    {
+        public List<Item> availables;
+        public List<string> items;
+        public string @default;
+    }
+
+    [Serializable]
+    public class Dressing
+    {
+        public bool enable;
+    }
+
+    [Serializable]
+    public class Amount
+    {
+        public int min;
+        public int max;
+    }
+
+    /// <summary>
+    /// Energy3 sits under Rewards2.energy, the gatcha chest range.
+    /// </summary>
+    [Serializable]
+    public class Energy3
+    {
+        public Amount amount;
+    }
+
+    /// <summary>
+    /// Rewards2 sits under Gatcha.rewards; Rewards sits under Plugins.rewards.
+    /// </summary>
+    [Serializable]
+    public class Rewards2
+    {
+        public Energy3 energy;
+    }
+
+    [Serializable]
+    public class Gatcha
+    {
+        public Rewards2 rewards;
+    }
+
+    /// <summary>
+    /// Plugins sits under Ux.plugins; Plugins2 under Game.plugins.
+    /// </summary>
+    [Serializable]
+    public class Plugins
+    {
+        public Collect collect;
+        public Dressing dressing;
+        public Rewards rewards;
+        public Gatcha gatcha;
+    }
+
+    [Serializable]
+    public class Ux
+    {
+        public Player player;
+        public Languages languages;
+        public Plugins plugins;
+    }
+
+    [Serializable]
+    public class EventToken
+    {
+        public string purchase;
+    }
+
+    [Serializable]
+    public class Adjust
+    {
+        public string appToken;
+        public EventToken eventToken;
+    }
+
+    [Serializable]
+    public class Plugins2
+    {
+        public Adjust adjust;
+    }
+
+    /// <summary>
+    /// updateRequired and updateForce are strings: a non-empty updateRequired asks for the update popup, and updateForce reads as a bool.
+    /// </summary>
+    [Serializable]
+    public class Game
+    {
+        public string appCacheVersion;
+        public string updateRequired;
+        public string updateForce;
+        public Ux ux;
+        public Plugins2 plugins;
+    }
+
+    /// <summary>
+    /// One colour string per UICssClass member, e.g. "#FF5200" or "#FF520080".
+    /// </summary>
+    [Serializable]
+    public class Theme
+    {
+        public string bank_bottom_pa_background;
+        public string bank_bottom_pa_text_color;
+        public string bank_button_background;
+        public string bank_button_text_color;
+        public string bank_ribbon_background_color;
+        public string bank_ribbon_text_color;
+        public string bank_top_image_pa_text_color;
+        public string chapter_list_button_background_color;
+        public string chapter_list_button_text_color;
+        public string chapter_title_screen_description_text_color;
+        public string chapter_title_screen_no_text_color;
+        public string dress_ribbon_background_color;
+        public string dress_ribbon_text_color;
+        public string free_pa_background_color;
+        public string free_pa_button_background_color;
+        public string free_pa_button_text_color;
+        public string gameplay_answers_choice_background_color;
+        public string gameplay_answers_choice_text_color;
+        public string gameplay_icon_color;
+        public string gameplay_label_female_background_color;
+        public string gameplay_label_male_background_color;
+        public string homepage_button_connect_background_color;
+        public string homepage_button_connect_text_color;
+        public string homepage_button_play_background_color;
+        public string homepage_button_play_text_color;
+        public string left_menu_bank_text_color;
+        public string left_menu_energy_daily_background_color;
+        public string left_menu_energy_daily_text_color;
+        public string left_menu_energy_premium_background_color;
+        public string left_menu_energy_premium_text_color;
+        public string left_menu_text_color;
+        public string popup_dialog_background_color;
+        public string popup_dialog_button_background_color;
+        public string popup_dialog_button_text_color;
+        public string popup_dialog_text_color;
+        public string right_menu_background_color;
+        public string right_menu_icon_color;
+        public string right_menu_text_color;
+    }
+
+    [Serializable]
+    public class Ui
+    {
+        public Theme theme;
+    }
+
+    [Serializable]
+    public class Links
+    {
+        public string actu;
+    }
+
+    /// <summary>
+    /// A value per platform; the game reads the android one.
+    /// </summary>
+    [Serializable]
+    public class PlatformValue
+    {
+        public string android;
+        public string ios;
+    }
+
+    [Serializable]
+    public class PlatformList
+    {
+        public List<string> android;
+        public List<string> ios;
+    }
+
+    /// <summary>
+    /// One ad format of a network: its placement (or AppLovin zone) and the shows left today.
+    /// </summary>
+    [Serializable]
+    public class AdUnit
+    {
+        public PlatformValue placementId;
+        public PlatformValue zones;
+        public int limit;
+    }
+
+    [Serializable]
+    public class Network
+    {
+        public PlatformValue appId;
+        public PlatformValue appSignature;
+        public PlatformValue gameId;
+        public AdUnit interstitial;
+        public AdUnit rewardVideo;
+        public AdUnit banner;
+        public AdUnit nativeAd;
+    }
+
+    [Serializable]
+    public class Networks
+    {
+        public Network admob;
+        public Network facebook;
+        public Network unityads;
+        public Network chartboost;
+        public Network vungle;
+        public Network applovin;
+    }
+
+    /// <summary>
+    /// Networks are tried in order; failback is used when none of them shows.
+    /// </summary>
+    [Serializable]
+    public class SetupItem
+    {
+        public PlatformList order;
+        public PlatformValue failback;
+    }
+
+    [Serializable]
+    public class Setup
+    {
+        public SetupItem interstitial;
+        public SetupItem rewardVideo;
+        public SetupItem banner;
+        public SetupItem nativeAd;
+    }
+
+    [Serializable]
+    public class Mediation
+    {
+        public Networks networks;
+        public Setup setup;
+    }
+
+    [Serializable]
+    public class Payload
+    {
+        public Game game;
+        public Ui ui;
+        public Links links;
+        public Mediation mediation;
+    }
+
+    [Serializable]
+    public class RootObject : poco.BaseRootObject
+    {
+        public Payload payload;
     }
 }

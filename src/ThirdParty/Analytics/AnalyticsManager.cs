@@ -30,7 +30,7 @@ namespace ThirdParty.Analytics
 
         public void TrackContentEvent(string contentName, string contentDescription = "")
         {
-            FBManager.Instance.LogContentViewedEvent(contentName, contentDescription);
+            Facebook.FBAnalyticsManager.SharedInstance.LogContentViewedEvent(contentName, contentDescription);
         }
 
         public void TrackCrossPromoEvent(string eventName)
@@ -45,7 +45,7 @@ namespace ThirdParty.Analytics
         {
             // The round trip through text in the current culture turns the double into a float,
             // e.g. 4.99 becomes the float nearest 4.99.
-            FBManager.Instance.LogPurchaeEvent(float.Parse(price.ToString()), currency, productID);
+            Facebook.FBAnalyticsManager.SharedInstance.LogPurchaeEvent(float.Parse(price.ToString()), currency, productID);
             AdjustManager.SharedInstance.TrackPurchaseEvent(price, currency);
         }
 
