@@ -225,6 +225,7 @@ public class FreeApScreen : MonoBehaviour
 
 	public void LoadChestRewards()
 	{
+		LoadDailyReward();
 		LoadRandomChest();
 		LoadCalendarChest();
 	}

@@ -92,6 +92,7 @@ public class GameManager : MonoBehaviour {
           if (newState == GAMESTATE_CHAPTERS) {
             ChapterScreen.instance.EnableDisableObject(true);
             ChapterScreen.instance.CustomInit(value);
+            LoadOurGamesAndPictureData();
           }
           if (newState == GAMESTATE_CHAPTER_TITLE) {
             ChapterTitleScreen.instance.EnableDisableObject(true);

@@ -177,6 +177,12 @@ public class SplashScreen : MonoBehaviour
     MenuScreen.instance.isMemoriesEnabled = response.payload.game.ux.plugins.collect.enable;
     MenuScreen.instance.isDressupEnabled = response.payload.game.ux.plugins.dressing.enable;
 
+    // start ads and analytics with the configuration
+    ThirdParty.Mediation.MediationManager.Instance.Init(response.payload.mediation);
+    ThirdParty.Mediation.MediationManager.Instance.RequestInterstitialLoad();
+    ThirdParty.Mediation.MediationManager.Instance.RequestRewardedVideoLoad();
+    ThirdParty.Analytics.AnalyticsManager.Instance.Init();
+
     // Always passes true, so the retry branch in OnImagesLoaded is not reached from here.
     OnImagesLoaded(true);
   }

@@ -1,0 +1,93 @@
+// Stand-in for Unity IAP (UnityEngine.Purchasing): a billing stand-in with no store behind it. It initialises with
+// the asked products (no localized price or currency) and answers every purchase unpaid, unless a test calls
+// StandInBilling.PayNextPurchase(), which makes exactly the next purchase succeed.
+using System;
+using System.Collections.Generic;
+
+namespace UnityEngine.Purchasing
+{
+    public enum ProductType { Consumable }
+    public enum PurchaseProcessingResult { Complete }
+    public enum PurchaseFailureReason { PaymentDeclined }
+
+    public interface IStoreListener
+    {
+        void OnInitialized(IStoreController controller);
+        PurchaseProcessingResult ProcessPurchase(PurchaseEventArgs e);
+        void OnPurchaseFailed(Product product, PurchaseFailureReason reason);
+    }
+
+    public interface IStoreController
+    {
+        ProductCollection products { get; }
+        void InitiatePurchase(Product product);
+    }
+
+    public class ProductDefinition { public string id; }
+    public class ProductMetadata { public string localizedPriceString = ""; public string isoCurrencyCode = ""; }
+
+    public class Product
+    {
+        public ProductDefinition definition = new ProductDefinition();
+        public ProductMetadata metadata = new ProductMetadata();
+        public bool availableToPurchase = true;
+        public string receipt;
+        public string transactionID;
+    }
+
+    public class ProductCollection
+    {
+        public Product[] all = new Product[0];
+        public Product WithID(string id) => Array.Find(all, p => p.definition.id == id);
+    }
+
+    public class PurchaseEventArgs { public Product purchasedProduct; }
+
+    public class ConfigurationBuilder
+    {
+        internal readonly List<Product> products = new List<Product>();
+        public static ConfigurationBuilder Instance() => new ConfigurationBuilder();
+
+        public ConfigurationBuilder AddProduct(string id, ProductType type)
+        {
+            products.Add(new Product { definition = { id = id } });
+            return this;
+        }
+    }
+
+    public static class UnityPurchasing
+    {
+        public static void Initialize(IStoreListener listener, ConfigurationBuilder builder)
+        {
+            var store = new StandInBilling { listener = listener, products = new ProductCollection { all = builder.products.ToArray() } };
+            EngineLoop.Post(() => listener.OnInitialized(store));
+        }
+    }
+
+    public class StandInBilling : IStoreController
+    {
+        static bool payNext;
+        internal IStoreListener listener;
+        public ProductCollection products { get; internal set; }
+
+        // Test-only: the next purchase is paid (once).
+        public static void PayNextPurchase() { payNext = true; }
+
+        public void InitiatePurchase(Product product)
+        {
+            bool paid = payNext;
+            payNext = false;
+            EngineLoop.Post(() =>
+            {
+                if (!paid)
+                {
+                    listener.OnPurchaseFailed(product, PurchaseFailureReason.PaymentDeclined);
+                    return;
+                }
+                product.transactionID = "standin-" + Guid.NewGuid().ToString("N");
+                product.receipt = "receipt-" + Guid.NewGuid().ToString("N");
+                listener.ProcessPurchase(new PurchaseEventArgs { purchasedProduct = product });
+            });
+        }
+    }
+}
