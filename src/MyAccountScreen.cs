@@ -207,6 +207,7 @@ public class MyAccountScreen : MonoBehaviour
 
 	public void CloseFromLanguageScreen()
 	{
+		ChapterScreen.instance.EnableDisableObject(true);
 		rectTransform.DOAnchorPosY(hiddenPosition.y, 0.3f).SetEase(Ease.OutQuad);
 		canvasGroup.DOFade(0, 0.5f);
 		Invoke("WaitAndDisable", 0.75f);

@@ -51,7 +51,7 @@ namespace UnityEngine
     public class TextAsset : Object
     {
         public string text { get; }
-        internal TextAsset(string text) { this.text = text; }
+        public TextAsset(string text) { this.text = text; }
     }
 
     public static class Resources
