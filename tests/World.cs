@@ -55,6 +55,10 @@ public sealed class World : IDisposable
         world.Run(body);
     }
 
+    /// <summary>Fails when the game logged an exception (the engine logs them, as Unity does).</summary>
+    public static void AssertNoExceptions()
+        => Assert.DoesNotContain(UnityEngine.EngineLoop.Log, line => line.Contains("Exception"));
+
     public void Dispose()
     {
         Server.Dispose();
