@@ -187,8 +187,12 @@ public class AlreadyHaveWelsanoAccount : MonoBehaviour
                 GameManager.Instance.UpdateSessionAdsData(apiResponse.session.ads);
 					
                 // A successful Facebook login goes straight to the chapter scene, not back to My
-                // Account.
+                // Account. The game is usually still in the chapters state (Settings only hid the
+                // list), where SwitchTo does nothing, so the list is also shown and rebuilt here.
                 GameManager.Instance.SwitchTo(GameManager.GAMESTATE_CHAPTERS, 0, string.Empty, string.Empty);
+                ChapterScreen.isOpenChildObject = false;
+                ChapterScreen.instance.EnableDisableObject(true);
+                ChapterScreen.instance.CustomInit();
                 EnableDisableObject(false);
             }
             else if (GameManager.Instance.Response_HasErrors(apiResponse))

@@ -31,7 +31,8 @@ public static class CrossPromoInterstitial
 
     public static void ShowInterstitial()
     {
-        if (game == null) return;
+        // An open popup (such as rate-us) is not replaced.
+        if (game == null || PopupScreen.instance.PopupState()) return;
         GetGamePromoResponse.Game shown = game;
         PopupScreen.instance.DisplayPopupClickEvent(shown.name, shown.excerpt, (int button) =>
         {

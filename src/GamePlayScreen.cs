@@ -53,6 +53,7 @@ public class GamePlayScreen : MonoBehaviour
 	public void CustomDone()
 	{
 		isOpenChildObject = false;
+		GamePlayPhoneCall.instance.CustomInit();
 	}
 
 	void Update()

@@ -136,6 +136,7 @@ public class LoginScreen : MonoBehaviour
             }
             else
             {
+					LoadingPanel.instance.EnableDisableObject(false);
 					if (loginResponse.errors != null && loginResponse.errors.Count > 0)
 					{
 

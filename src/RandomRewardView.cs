@@ -3,7 +3,8 @@ using UnityEngine;
 using UnityEngine.UI;
 
 /// <summary>
-/// One reward shown as a chest opens: amount, type and, when given, its icon.
+/// One reward shown as a chest opens: amount, type and, when given, its icon; it goes after the
+/// 2.25 s the chest animation gives each reward.
 /// </summary>
 public class RandomRewardView : MonoBehaviour
 {
@@ -25,5 +26,11 @@ public class RandomRewardView : MonoBehaviour
 				}
 			}, false, "reward_" + Path.GetFileName(assetUrl));
 		}
+		Invoke("Remove", 2.25f);
+	}
+
+	void Remove()
+	{
+		Destroy(gameObject);
 	}
 }

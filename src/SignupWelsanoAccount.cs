@@ -257,6 +257,11 @@ public class SignupWelsanoAccount : MonoBehaviour
         GameManager.Instance.UpdateSessionAdsData(_responseObject.session.ads);
 
         GameManager.Instance.SwitchTo(GameManager.GAMESTATE_CHAPTERS, 0, "", "");
+        // Usually still in the chapters state (Settings only hid the list), where SwitchTo does
+        // nothing: show and rebuild it here too.
+        ChapterScreen.isOpenChildObject = false;
+        ChapterScreen.instance.EnableDisableObject(true);
+        ChapterScreen.instance.CustomInit();
         EnableDisableObject(false);
       }
       else

@@ -21,7 +21,7 @@ namespace Server
             }, false);
             On("GET", @"localization/(\w+)", c => Content["localization"][c.S(1)]?.ToString(Formatting.None)
                 ?? throw new Fail("Unknown language " + c.S(1)) { Code = 404 }, false);
-            On("GET", @"media/(\w+)\.png", c => IsMedia(c.S(1)) ? Png : throw new Fail("Unknown media " + c.S(1)) { Code = 404 }, false);
+            On("GET", @"media/(?:icons/)?(\w+)\.png", c => IsMedia(c.S(1)) ? Png : throw new Fail("Unknown media " + c.S(1)) { Code = 404 }, false);
 
             On("PUT", "auth/guest", c =>
             {
@@ -108,8 +108,16 @@ namespace Server
         {
             string token = System.Guid.NewGuid().ToString("N");
             tokens[token] = c.P = p;
-            return new { token, user = new { id = p.Guest ? 0 : p.Id, guest = p.Guest, email = p.Email, username = p.Username, state = p.Guest ? 0 : 1 } };
+            issued[token] = System.DateTime.UtcNow;
+            // A guest's user is empty: the game asks the avatar for its name (and the price to change it).
+            return new { token, user = new { id = p.Guest ? 0 : p.Id, guest = p.Guest, email = p.Email, username = p.Guest ? "" : p.Username, state = p.Guest ? 0 : 1 } };
         }
+
+        readonly Dictionary<string, System.DateTime> issued = new();
+
+        /// <summary>A session ends after rules.sessionHours, when the content sets them.</summary>
+        bool Expired(string token) => Rules["sessionHours"] != null && issued.TryGetValue(token, out var at)
+            && (System.DateTime.UtcNow - at).TotalHours >= (double)Rules["sessionHours"];
 
         Player NewPlayer(string adId, bool guest)
         {

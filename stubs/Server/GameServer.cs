@@ -93,7 +93,8 @@ namespace Server
                 reply["status"] = "error";
                 reply["errors"] = new JArray((e as Fail)?.Errors ?? new[] { e.Message });
             }
-            if (c.P != null) reply["session"] = Session(c.P);
+            // Sign-in routes answer with the new session; elsewhere the sent token may have expired.
+            if (c.P != null) reply["session"] = Session(c.P, !path.StartsWith("auth") && Expired(c.Token));
             Send(rs, code, "application/json; charset=utf-8", Encoding.UTF8.GetBytes(reply.ToString(Formatting.None)));
         }
 
@@ -106,14 +107,14 @@ namespace Server
             rs.Close();
         }
 
-        static JObject Session(Player p) => JObject.FromObject(new
+        static JObject Session(Player p, bool expired) => JObject.FromObject(new
         {
             avatar = new { id = p.Id, chapter_id = p.ChapterId, energy_daily = p.Daily, energy_premium = p.Premium },
             // A player who bought PA sees no interstitials or banners.
             ads = new { intertistial = !p.Paid, banner = !p.Paid, native = true },
             promote = false,
             dailyRewards = Left(p.DailyAt) == 0,
-            expired = false
+            expired
         });
 
         JToken Rules => Content["rules"];

@@ -2,6 +2,7 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using System.Threading;
 using Newtonsoft.Json.Linq;
 
 namespace Server
@@ -10,6 +11,8 @@ namespace Server
     {
         readonly HashSet<string> credited = new();
         int messages;
+        /// <summary>Tests: a text the random chest timer answers once instead of its JSON (a reply the game can't read).</summary>
+        public string NextChestReply;
 
         void ShopRoutes()
         {
@@ -34,7 +37,7 @@ namespace Server
                 c.P.DailyAt = DateTime.UtcNow.AddHours((double)Rules["dailyHours"]);
                 return new { opened = "daily", energy };
             });
-            On("GET", "rewards/chest", c => new { timer = Left(c.P.ChestAt) });
+            On("GET", "rewards/chest", c => Interlocked.Exchange(ref NextChestReply, null) ?? (object)new { timer = Left(c.P.ChestAt) });
             On("GET", "rewards/chest/open", c =>
             {
                 if (Left(c.P.ChestAt) > 0) throw new Fail("The chest is not open yet.");
@@ -107,7 +110,7 @@ namespace Server
                     game = new
                     {
                         id = 1, icon = c.Url(g["logo"]), name = (string)g["name"], excerpt = (string)g["excerpt"],
-                        url = new { android = (string)store["android"], ios = (string)store["ios"], tracking = store["android"] + "&referrer=program_promo" }
+                        url = new { android = (string)store["android"], ios = (string)store["ios"], tracking = "program-promo" }
                     }
                 };
             }, false);
@@ -123,7 +126,7 @@ namespace Server
                 items = dress["items"].Select(x => new
                 {
                     id = (int)x["id"], item_category_id = (int)x["cat"], name = (string)x["name"], price = (int)x["price"],
-                    media = new { icon = c.Url(x["token"]), image = c.Url(x["token"]) }
+                    media = new { icon = c.Url("icons/" + x["token"]), image = c.Url(x["token"]) }
                 })
             }, false);
             On("GET", "dressup/owned", c => new { dressing = c.P.Owned.Select(id => new { id }) });

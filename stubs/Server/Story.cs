@@ -37,6 +37,8 @@ namespace Server
             On("GET", @"chapters/(\d+)/plan", c =>
             {
                 JToken ch = Chapter(c);
+                // The avatar's current chapter (entered from the end of the previous one) begins at its first plan.
+                if (c.Id == c.P.ChapterId && !Locked(c.P, ch)) c.P.Plan.TryAdd(c.Id, (string)ch["plans"][0]["id"]);
                 return PlanReply(c, ch, PlanOf(ch, Current(c)), null);
             });
             On("GET", @"chapters/(\d+)/assets", c =>

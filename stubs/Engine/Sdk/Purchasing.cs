@@ -1,6 +1,6 @@
 // Stand-in for Unity IAP (UnityEngine.Purchasing): a billing stand-in with no store behind it. It initialises with
-// the asked products (no localized price or currency) and answers every purchase unpaid, unless a test calls
-// StandInBilling.PayNextPurchase(), which makes exactly the next purchase succeed.
+// the asked products (no localized price or currency unless a test puts them in StandInBilling.Prices) and answers
+// every purchase unpaid, unless a test calls StandInBilling.PayNextPurchase(), which makes exactly the next purchase succeed.
 using System;
 using System.Collections.Generic;
 
@@ -50,7 +50,7 @@ namespace UnityEngine.Purchasing
 
         public ConfigurationBuilder AddProduct(string id, ProductType type)
         {
-            products.Add(new Product { definition = { id = id } });
+            products.Add(new Product { definition = { id = id }, metadata = { localizedPriceString = StandInBilling.Prices.TryGetValue(id, out string price) ? price : "" } });
             return this;
         }
     }
@@ -67,6 +67,8 @@ namespace UnityEngine.Purchasing
     public class StandInBilling : IStoreController
     {
         static bool payNext;
+        // Test-only: the localized price the store gives for a product id.
+        public static readonly Dictionary<string, string> Prices = new Dictionary<string, string>();
         internal IStoreListener listener;
         public ProductCollection products { get; internal set; }
 

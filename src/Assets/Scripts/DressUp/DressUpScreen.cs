@@ -71,6 +71,7 @@ namespace Assets.Scripts.DressUp {
 		private Dictionary<string, int> mapCatKeyToId;
 
 		private int downloadCnt = 0;
+		private int catIconRetries = 1;
 		private int currentCategoryId;
 
 		private bool fromGamePlay = false;
@@ -596,7 +597,7 @@ namespace Assets.Scripts.DressUp {
 		{
 			if (!success) {
 				// Retries the whole icon batch; the count advances only on success.
-				GameManager.Instance.Response_ErrorRetry(1, () => LoadCategoriesImages());
+				catIconRetries = GameManager.Instance.Response_ErrorRetry(catIconRetries, () => LoadCategoriesImages());
 				return;
 			}
 

@@ -35,7 +35,8 @@ namespace Assets.Scripts.Helpers
         {
             RestClient.Request(request).Then(response => onResponse(response.Text)).Catch(error =>
             {
-                ErrorReporting.Send(request, error.ToString());
+                // A failed request is reported by its message; an exception thrown by the callback in full.
+                ErrorReporting.Send(request, error is RequestException ? error.Message : error.ToString());
                 // Only a failed request is retried, not an exception thrown by the callback.
                 if (error is RequestException)
                 {
