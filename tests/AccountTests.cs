@@ -5,20 +5,14 @@ using System.Net.Http;
 using System.Reflection;
 using UnityEngine;
 using Xunit;
+using static Steps;
 
 // Issue 8: settings, My Account, support and FAQ, language change.
 public class AccountTests
 {
-    static void Do(params string[] commands) { foreach (var c in commands) Host.Execute(c); }
-    static GameData Data => GameManager.Instance.getGameData();
-    static string Popup => PopupScreen.instance.PopupState() ? PopupScreen.instance.txtText.text : null;
-    static bool Shown(MonoBehaviour screen) => screen.gameObject.activeInHierarchy;
     static GameObject MergeSection => (GameObject)typeof(MyAccountScreen)
         .GetField("mergeAccountSection", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(MyAccountScreen.instance);
 
-    // Plays as a guest and dismisses the daily rate-us question.
-    static void PlayAsGuest() => Do("click TitleScreen.PlayClickEvent", "click PopupScreen.OnButtonClickEvent 0");
-    static void OpenMyAccount() => Do("click ChapterScreen.SettingsButtonClickEvent", "click SettingsScreen.MyAccountClickEvent");
 
     // The requests the server stand-in prints ("METHOD /api/route?query"), while it is in use.
     sealed class Requests : IDisposable

@@ -7,20 +7,14 @@ using Assets.Scripts.Api;
 using Assets.Scripts.Helpers;
 using UnityEngine;
 using Xunit;
+using static Steps;
 
 // Issue 5 (start-up, title, sign-in, sign-up, recovery, logout, saved session) and issue 3's done-when.
 public class AuthTests
 {
-    static void Do(params string[] commands) { foreach (var c in commands) Host.Execute(c); }
-    static GameData Data => GameManager.Instance.getGameData();
-    static string Popup => PopupScreen.instance.PopupState() ? PopupScreen.instance.txtText.text : null;
     static string Text(string key) => LocalizationManager.SharedInstance.GetValueForKey(key);
-    static bool Shown(MonoBehaviour screen) => screen.gameObject.activeInHierarchy;
 
-    // Plays as a guest and dismisses the daily rate-us question.
-    static void PlayAsGuest() => Do("click TitleScreen.PlayClickEvent", "click PopupScreen.OnButtonClickEvent 0");
 
-    static void OpenMyAccount() => Do("click ChapterScreen.SettingsButtonClickEvent", "click SettingsScreen.MyAccountClickEvent");
 
     // What another device does on the same server (setup, and checks of the server's state).
     static string Http(string method, string url, string json = null, string token = null)

@@ -3,17 +3,11 @@ using System.Linq;
 using UnityEngine;
 using UnityEngine.Purchasing;
 using Xunit;
+using static Steps;
 
 /// <summary>Issue 7: menu, energy, bank and purchases, free PA rewards.</summary>
 public class BankTests
 {
-    // Plays as a guest on the title screen and turns down the rate-us question when it comes.
-    static void SignIn(string url)
-    {
-        Host.Build(url);
-        Host.Execute("click TitleScreen.PlayClickEvent");
-        if (Host.Show().Contains("Popup: Rate us")) Host.Execute("click PopupScreen.OnButtonClickEvent 0");
-    }
 
     static void Open(string menuButton)
     {
@@ -32,7 +26,7 @@ public class BankTests
     [Fact]
     public void MenuShowsEnergyOpensItsLinksAndClosesOnEscape() => World.Play(static url =>
     {
-        SignIn(url);
+        StartAsGuest(url);
         Host.Execute("click ChapterScreen.MenuButtonClickEvent");
         var menu = MenuScreen.instance;
         Assert.Contains("MenuScreen: 20/20 | 5", Host.Show());
@@ -62,7 +56,7 @@ public class BankTests
         plugins["collect"]["enable"] = plugins["dressing"]["enable"] = false;
         world.Run(static url =>
         {
-            SignIn(url);
+            StartAsGuest(url);
             Host.Execute("click ChapterScreen.MenuButtonClickEvent");
             Assert.False(MenuScreen.instance.memoriesPanel.activeSelf || MenuScreen.instance.dressupPanel.activeSelf);
             World.AssertNoExceptions();
@@ -72,7 +66,7 @@ public class BankTests
     [Fact]
     public void BankShowsTheBestProductOnTopAndAnUnpaidPurchaseFails() => World.Play(static url =>
     {
-        SignIn(url);
+        StartAsGuest(url);
         Open("BankClickEvent");
         var bank = InAppPurchaseScreen.instance;
         Assert.Equal(("Bag of PA", "50", "4.99", "+10"), (bank.txtName.text, bank.txtAmount.text, bank.txtPurchaseAmount.text, bank.txtBanner.text));
@@ -95,7 +89,7 @@ public class BankTests
         StandInBilling.Prices["com.program.pa.small"] = "1,09 €";
         StandInBilling.Prices["com.program.pa.medium"] = "5,49 €";
         StandInBilling.Prices["com.program.pa.large"] = "10,99 €";
-        SignIn(url);
+        StartAsGuest(url);
         Open("BankClickEvent");
         Assert.Equal("5,49 €", InAppPurchaseScreen.instance.txtPurchaseAmount.text);
         Assert.Equal(new[] { "Handful of PA 1,09 €", "Chest of PA 10,99 €" }, Rows);
@@ -118,7 +112,7 @@ public class BankTests
         using var world = new World();
         world.Run(static url =>
         {
-            SignIn(url);
+            StartAsGuest(url);
             Open("BankClickEvent");
             StandInBilling.PayNextPurchase();
             InAppPurchaseScreen.instance.InAppBestProductClickEvent();
@@ -140,7 +134,7 @@ public class BankTests
     [Fact]
     public void FreePaOpensTheCalendarAndRandomChestsWithVideosAndDisposesItsAds() => World.Play(static url =>
     {
-        SignIn(url);
+        StartAsGuest(url);
         Assert.True(ChapterScreen.instance.chestAnimation.activeSelf);
         Open("FreeApClickEvent");
         Assert.StartsWith("FreeApScreen: 20 | OPEN | ??? | OPEN | Audience Network native ad | A stand-in ad. | Day 1 | 5 | 5 | OPEN | Day 1 | 5 | Day 2 | 5 | Day 3 | 8", Host.Show());
@@ -180,7 +174,7 @@ public class BankTests
         world.Run(static url =>
         {
             StandIns.AdStandIn.Fill = false;
-            SignIn(url);
+            StartAsGuest(url);
             Open("FreeApClickEvent");
             Host.Execute("click FreeApScreen.OpenSafeWinsClickEvent");   // not while the calendar chest is open
             Assert.Contains("Popup: Chest | The chest could not be opened.", Host.Show());
@@ -205,7 +199,7 @@ public class BankTests
         world.Server.NextChestReply = "<html>Service unavailable</html>";
         world.Run(static url =>
         {
-            SignIn(url);
+            StartAsGuest(url);
             Assert.Contains("Popup: Error | Network problem. Try again? | buttons: [Yes] [No]", Host.Show());
             Assert.Equal("", Text("randomeChestTimerText"));
             Host.Execute("click PopupScreen.OnButtonClickEvent 1");

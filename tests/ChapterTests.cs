@@ -7,17 +7,11 @@ using Newtonsoft.Json.Linq;
 using ThirdParty.Mediation;
 using UnityEngine;
 using Xunit;
+using static Steps;
 
 // Issue 6: chapter list, starting a chapter, title card, gameplay, end of chapter, in-game options.
 public class ChapterTests
 {
-    // Signs in as a guest on a fresh start and waves the rate-us popup away.
-    static void StartAsGuest(string url)
-    {
-        Host.Build(url);
-        Host.Execute("click TitleScreen.PlayClickEvent");
-        if (PopupScreen.instance.PopupState()) Host.Execute("click PopupScreen.OnButtonClickEvent 0");
-    }
 
     // Play on the chapter list, then past the title card into gameplay.
     static void PlayCurrent()
@@ -26,15 +20,6 @@ public class ChapterTests
         Host.Execute("wait 2.5");
     }
 
-    // The player's own session on the game server.
-    static JObject Api(string url, string method, string path, string body = null)
-    {
-        var rq = new HttpRequestMessage(new HttpMethod(method), url + "/" + path);
-        foreach (var h in GameManager.Instance.getGameData().buildAuthDict()) rq.Headers.TryAddWithoutValidation(h.Key, h.Value);
-        if (body != null) rq.Content = new StringContent(body, Encoding.UTF8, "application/json");
-        using var http = new HttpClient();
-        return JObject.Parse(http.Send(rq).Content.ReadAsStringAsync().Result);
-    }
 
     // Moves the player on in a chapter from another device: "" continues, a number chooses, other text is typed.
     static void Advance(string url, int chapter, params string[] steps)

@@ -7,6 +7,7 @@ using UnityEngine;
 using UnityEngine.EventSystems;
 using UnityEngine.UI;
 using Xunit;
+using static Steps;
 
 // Issue 9: memories, dress-up, the doll, our games, cross-promotion.
 public class DressUpTests
@@ -34,15 +35,6 @@ public class DressUpTests
 
     static string[] Items() => Under<ButtonCloth>("panelClothSelectScrollRect").Select(b => b.Item.name).ToArray();
 
-    // The game server's answer to the player's own session.
-    static JObject Api(string url, string method, string path, string body = null)
-    {
-        var rq = new HttpRequestMessage(new HttpMethod(method), url + "/" + path);
-        foreach (var h in GameManager.Instance.getGameData().buildAuthDict()) rq.Headers.TryAddWithoutValidation(h.Key, h.Value);
-        if (body != null) rq.Content = new StringContent(body, Encoding.UTF8, "application/json");
-        using var http = new HttpClient();
-        return JObject.Parse(http.Send(rq).Content.ReadAsStringAsync().Result);
-    }
 
     [Fact]
     public void DressUpFromTheMenuShowsTheOutfitSellsAFreeItemAndSavesOnClose() => World.Play(static url =>
