@@ -308,13 +308,11 @@ public class MyAccountScreen : MonoBehaviour
     }
     public void UpdateUserName(InputField inputField)
     {
-        // The loading panel is shown even when the name is unchanged; in that case no request runs
-        // here to hide it.
-        LoadingPanel.instance.EnableDisableObject(true,false);
         // The comparison uses the trimmed text, so a name that differs only by surrounding spaces
         // counts as unchanged.
         if (inputField.text.Trim() != GameManager.Instance.getGameData().Username)
         {
+            LoadingPanel.instance.EnableDisableObject(true,false);
             _UpdateUserName(inputField);
         }
     }

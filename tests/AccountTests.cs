@@ -93,9 +93,10 @@ public class AccountTests
                 Assert.Contains("\"username\":\"Robin\"", http.GetStringAsync(url + "/avatars/" + id + "/username").Result);
             }
 
-            // The same name sends nothing; a name the server refuses shows its error and costs nothing.
+            // The same name sends nothing and blocks nothing; a name the server refuses shows its error and costs nothing.
             Do("click PopupScreen.OnButtonClickEvent 1", "click MyAccountScreen.UpdateUserName inputFieldUserName");
             Assert.Null(Popup);
+            Assert.False(Shown(LoadingPanel.instance));
             Assert.Equal(1, requests.Count("PUT /api/avatars/"));
             Do("type MyAccountScreen.inputFieldUserName Ro", "click MyAccountScreen.UpdateUserName inputFieldUserName");
             Assert.Equal("The name needs at least 3 characters.", Popup);
