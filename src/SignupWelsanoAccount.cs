@@ -116,9 +116,8 @@ public class SignupWelsanoAccount : MonoBehaviour
 
       if (GameManager.Instance.getGameData().SetLoggedState(_responseObject))
       {
-        // E-mail sign-up zeroes both energy values, while the Facebook path takes them from the
-        // session.
-        GameManager.Instance.getGameData().UpdateEnergyInfo(0, 0);
+        GameManager.Instance.getGameData().UpdateEnergyInfo(_responseObject.session.avatar.energy_daily,
+          _responseObject.session.avatar.energy_premium);
 
         MyAccountScreen.instance.EnableDisableObject(true);
         MyAccountScreen.instance.CustomInit();

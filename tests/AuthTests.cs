@@ -245,6 +245,8 @@ public class AuthTests
         Assert.True(Shown(MyAccountScreen.instance));
         Assert.Equal("gil@example.org", Data.EmailId);
         Assert.False(Data.IsGuestUser);
+        Do("click MyAccountScreen.MenuButtonClickEvent");
+        Assert.Contains("MenuScreen: 20/20 | 5 |", Host.Show());   // the guest's energy, kept by the server
         World.AssertNoExceptions();
     });
 
