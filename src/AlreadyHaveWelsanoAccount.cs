@@ -287,10 +287,7 @@ public class AlreadyHaveWelsanoAccount : MonoBehaviour
     {
             if (Input.GetKeyDown(KeyCode.Escape))
             { 
-				SupportScreen.instance.EnableDisableObject (true);
-				// The position is reset here directly because no close tween runs on this path.
-				this.transform.localPosition = new Vector2 (0, startingPos);
-				EnableDisableObject (false);
+				CloseClickEvent();
             }
     }
 }

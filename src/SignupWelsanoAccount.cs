@@ -274,9 +274,7 @@ public class SignupWelsanoAccount : MonoBehaviour
   {
     if (Input.GetKeyDown(KeyCode.Escape))
     {
-      SupportScreen.instance.EnableDisableObject(true);
-      transform.localPosition = new Vector2(0.0f, startingPos);
-      EnableDisableObject(false);
+      CloseClickEvent();
     }
   }
 }

@@ -122,10 +122,10 @@ public class AccountTests
         Assert.False(account.deleteAccountAllGames.gameObject.activeSelf);
         Do("click MyAccountScreen.AlreadyWelsanoAccountClickEvent");
         Assert.True(Shown(AlreadyHaveWelsanoAccount.instance) && !Shown(account));
-        Do("click AlreadyHaveWelsanoAccount.CloseClickEvent", "click MyAccountScreen.DontHaveWelsanoClickEvent");
+        Do("key escape", "click MyAccountScreen.DontHaveWelsanoClickEvent");   // Back closes either panel as its Close does
         Assert.True(Shown(SignupWelsanoAccount.instance) && !Shown(account));
-        Do("click SignupWelsanoAccount.CloseClickEvent");
-        Assert.True(Shown(account));
+        Do("key escape");
+        Assert.True(Shown(account) && !Shown(SupportScreen.instance));
 
         Do("toggle MyAccountScreen.deleteAccountThisGame on", "click MyAccountScreen.DeleteAccountClickEvent");
         Assert.Equal("Your account will be deleted. Continue?", Popup);
