@@ -263,9 +263,9 @@ public class SignupWelsanoAccount : MonoBehaviour
         ChapterScreen.instance.CustomInit();
         EnableDisableObject(false);
       }
-      else
+      else if (GameManager.Instance.Response_HasErrors(_responseObject))
       {
-        InfoPanel.instance.ShowErrorMessage("SHOW THE ERROR MESSAGE TO USER!!!");
+        GameManager.Instance.Response_ShowErrors(nameof(RestApi.getAPI_FbRegisterUser), _responseObject, false);
       }
     });
   }

@@ -209,21 +209,22 @@ public class AuthTests
     });
 
     [Fact]
-    public void AReplyWithErrorsShowsThemThenAnotherFacebookAccountLinks() => World.Play(static url =>
+    public void AnotherPlayersFacebookRefusesTheSignUpAndSignsInToThatPlayer() => World.Play(static url =>
     {
         Http("PUT", url + "/auth/facebook/login", "{\"facebook_id\":\"fb9\",\"email\":\"fay@example.org\"}");
         Host.Build(url);
         PlayAsGuest();
         OpenMyAccount();
         Environment.SetEnvironmentVariable("FB_TEST_USER", "fb9|fay@example.org|Fay");
-        Do("click MyAccountScreen.AlreadyWelsanoAccountClickEvent", "click AlreadyHaveWelsanoAccount.LoginWithFacebookClickEvent");
+        Do("click MyAccountScreen.DontHaveWelsanoClickEvent", "click SignupWelsanoAccount.SignUpWithFacebookClickEvent");
         Assert.Equal(Text("ALERT_ERRORS_TITLE"), PopupScreen.instance.txtTitle.text);
         Assert.Equal("This Facebook account belongs to another player.", Popup);
-        Assert.True(Data.IsGuestUser);
-        Environment.SetEnvironmentVariable("FB_TEST_USER", "fb10|fay@example.org|Fay");
-        Do("click PopupScreen.OnButtonClickEvent 1", "click AlreadyHaveWelsanoAccount.LoginWithFacebookClickEvent");
+        Do("click PopupScreen.OnButtonClickEvent 1");
+        Assert.True(Shown(SignupWelsanoAccount.instance) && Data.IsGuestUser);
+        Do("click SignupWelsanoAccount.CloseClickEvent", "click MyAccountScreen.AlreadyWelsanoAccountClickEvent",
+            "click AlreadyHaveWelsanoAccount.LoginWithFacebookClickEvent");
         Assert.StartsWith("ChapterScreen:", Host.Show());
-        Assert.False(Data.IsGuestUser);
+        Assert.Equal("fay@example.org", Data.EmailId);
         World.AssertNoExceptions();
     });
 

@@ -57,6 +57,8 @@ namespace Server
             {
                 Player linked = ByFacebook(c);
                 if (c.P == null) return SignIn(c, linked ?? NewFacebook(c));
+                // A guest's sign-in (PUT) with a Facebook account another player has switches to that player.
+                if (linked != null && c.P.Guest && c.Rq.HttpMethod == "PUT") return SignIn(c, linked);
                 if (linked != null && linked != c.P) throw new Fail("This Facebook account belongs to another player.");
                 if (c.P.Guest && NameErrors(c.Str("username"), c.P).Count == 0) c.P.Username = c.Str("username").Trim();
                 c.P.FbId = c.Str("facebook_id");
