@@ -223,13 +223,7 @@ public class ChapterTests
     });
 
     [Fact]
-    public void AClosedVideoOrNoGoesOnWithoutPaTheLastChapterReturnsToTheListAndShareGoesThroughFacebook()
-    {
-        using var world = new World();
-        // AdMob reports a video closed early (a skipped Unity Ads video reports nothing).
-        world.Server.Content["mediation"]["setup"]["rewardVideo"]["order"] = new JArray("admob");
-        world.Run(static url => ClosedVideoOrNo(url));
-    }
+    public void AClosedVideoOrNoGoesOnWithoutPaTheLastChapterReturnsToTheListAndShareGoesThroughFacebook() => World.Play(ClosedVideoOrNo);
 
     static void ClosedVideoOrNo(string url)
     {

@@ -92,28 +92,24 @@ public class ServicesTests
     }
 
     [Fact]
-    public void RewardedVideosPassDownTheOrderAndReportThroughEachNetworksOwnCallbacks() => World.Play(static url =>
+    public void RewardedVideosPassDownTheOrderAndReportThroughEachNetworksOwnCallbacksAndAVideoClosedEarlyGrantsNothing() => World.Play(static url =>
     {
-        foreach (var n in Networks) PlayerPrefs.SetString(n + "_video", Today + "$1");
+        foreach (var n in Networks) PlayerPrefs.SetString(n + "_video", Today + "$2");
         Host.Build(url);
         var ads = MediationManager.Instance;
-        int watched = 0, closed = 0;
-        ads.OnRewardedVideoWatchedCompletely += () => watched++;
-        ads.OnRewardedVideoClosed += () => closed++;
-        foreach (var n in new[] { "unityads", "admob", "facebook", "chartboost", "vungle", "applovin" })
-        {
-            int before = watched;
-            Assert.True(ads.ShowRewardedVideo("0", n));
-            EngineLoop.Run(0.5f);
-            Assert.True(watched > before, n);
-            Assert.Equal("0", Saved(n + "_video"));
-        }
-        Assert.Equal(1, closed);   // only AdMob tells of the close
-        AdStandIn.WatchToEnd = false;
-        watched = 0;
-        Assert.True(ads.ShowRewardedVideo("0", "failback"));   // AdMob again, closed early
-        EngineLoop.Run(0.5f);
-        Assert.Equal((0, 2), (watched, closed));
+        string events = "";   // W watched, C closed, | a video's end
+        ads.OnRewardedVideoWatchedCompletely += () => events += "W";
+        ads.OnRewardedVideoClosed += () => events += "C";
+        foreach (var n in new[] { "unityads", "admob", "facebook", "chartboost", "vungle", "applovin", "failback" })
+            foreach (bool toEnd in new[] { true, false })
+            {
+                AdStandIn.WatchToEnd = toEnd;
+                Assert.True(ads.ShowRewardedVideo("0", n));
+                EngineLoop.Run(0.5f);
+                events += "|";
+            }
+        // Each network's video watched, then closed early (Chartboost tells nothing of a close); then AdMob as the failback.
+        Assert.Equal("W|C|WC|C|WC|C|W||W|C|WC|C|WC|C|", events);
         Assert.Equal("0 0 0 0 0 0", Saved("video"));
         World.AssertNoExceptions();
     });

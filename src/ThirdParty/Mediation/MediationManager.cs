@@ -295,10 +295,8 @@ namespace ThirdParty.Mediation
                     {
                         OnAdClosed();
                     }
-                    // The close handler also grants the reward. Together with
-                    // rewardedVideoAdComplete, this can raise OnRewardedVideoWatchedCompletely
-                    // twice for one Facebook video.
-                    OnRewardedVideoFinished();
+                    // The close reports a close; only rewardedVideoAdComplete grants the reward.
+                    RaiseRewardedVideoClosed();
 				};
 				rewardedVideoAdFAN.rewardedVideoAdComplete = OnRewardedVideoFinished;
 				rewardedVideoAdFAN.LoadAd ();
@@ -925,6 +923,14 @@ namespace ThirdParty.Mediation
 			RequestRewardedVideoLoad ();
         }
 
+        private void RaiseRewardedVideoClosed()
+        {
+			if (OnRewardedVideoClosed != null)
+			{
+				OnRewardedVideoClosed ();
+			}
+        }
+
         /// <summary>
         /// The reload is started before listeners run, so a listener that shows another video may
         /// find AdMob not loaded yet.
@@ -1021,7 +1027,7 @@ namespace ThirdParty.Mediation
 		}
 
         /// <summary>
-        /// Only Finished grants the reward. Skipped and Failed are just logged.
+        /// Only Finished grants the reward. Skipped and Failed are logged and reported as a close.
         /// </summary>
         private void HandleOnUnityRewardedVideoShown (ShowResult result)
         {
@@ -1032,9 +1038,11 @@ namespace ThirdParty.Mediation
                 break;
             case ShowResult.Skipped:
                 Debug.LogWarning("Video was skipped.");
+                RaiseRewardedVideoClosed();
                 break;
             case ShowResult.Failed:
                 Debug.LogError("Video failed to show.");
+                RaiseRewardedVideoClosed();
                 break;
             }
         }
@@ -1046,7 +1054,8 @@ namespace ThirdParty.Mediation
 
 		/// <summary>
 		/// The method name and the listener name set in Init must match for AppLovin to deliver
-		/// these string events. A hidden rewarded ad triggers a new rewarded preload.
+		/// these string events. A hidden rewarded ad reports a close and triggers a new rewarded
+		/// preload.
 		/// </summary>
 		void onAppLovinEventReceived(string ev)
 		{
@@ -1056,6 +1065,8 @@ namespace ThirdParty.Mediation
 			}
 			else if(ev.Contains("HIDDENREWARDED"))
 			{
+				RaiseRewardedVideoClosed();
+
 				//Preload AppLovin
 				string zonePlacement = GameManager.Instance.getGameData().GetBigConfig().payload.mediation.networks.applovin.rewardVideo.zones.android;
 				if(zonePlacement == string.Empty)
@@ -1076,8 +1087,8 @@ namespace ThirdParty.Mediation
 		}
 
 		/// <summary>
-		/// Only a completed view of the rewarded placement grants the reward. Interstitial
-		/// placement finishes are ignored.
+		/// Only a completed view of the rewarded placement grants the reward; any other view of it
+		/// reports a close. Interstitial placement finishes are ignored.
 		/// </summary>
 		private void HandleOnVungleAdFinishedEvent (string placement, AdFinishedEventArgs args)
 		{
@@ -1085,6 +1096,10 @@ namespace ThirdParty.Mediation
 			if (placement == vunglePlacement && args.IsCompletedView)
 			{
 				OnRewardedVideoFinished ();
+			}
+			else if (placement == vunglePlacement)
+			{
+				RaiseRewardedVideoClosed ();
 			}
 		}
 
