@@ -147,6 +147,7 @@ public class ServicesTests
     {
         Host.Build(url);
         Assert.Contains("Adjust start program-adjust-app Production", EngineLoop.Log);
+        Assert.Contains("FB ActivateApp", EngineLoop.Log);   // the SDK refuses app events before its start
         PlayAsGuest();
         Host.Execute("click ChapterScreen.MenuButtonClickEvent");
         Assert.Contains("FB LogAppEvent fb_mobile_content_view 1 {fb_content_type=bank, fb_description=}", Host.Execute("click MenuScreen.BankClickEvent"));

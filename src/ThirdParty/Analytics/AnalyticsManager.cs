@@ -26,6 +26,7 @@ namespace ThirdParty.Analytics
         public void Init()
         {
             AdjustManager.SharedInstance.Init();
+            Facebook.FBAnalyticsManager.SharedInstance.Init();
         }
 
         public void TrackContentEvent(string contentName, string contentDescription = "")

@@ -1,6 +1,6 @@
 // Stand-in for the Facebook SDK (Facebook.Unity): sign-in answers with the identity the environment variable
 // FB_TEST_USER names ("id|email|name"), or as cancelled when it is unset; app events, purchases and shares
-// are recorded and printed.
+// are recorded and printed; like the SDK, an app event or purchase sent before FB.Init is refused with an error.
 using System;
 using System.Collections.Generic;
 using UnityEngine;
@@ -58,10 +58,16 @@ namespace Facebook.Unity
         public static void ActivateApp() => Debug.Log("FB ActivateApp");
 
         public static void LogAppEvent(string logEvent, float? valueToSum, Dictionary<string, object> parameters) =>
-            Debug.Log("FB LogAppEvent " + logEvent + " " + valueToSum + " " + Text(parameters));
+            Record("LogAppEvent", logEvent + " " + valueToSum + " " + Text(parameters));
 
         public static void LogPurchase(float logPurchase, string currency, Dictionary<string, object> parameters) =>
-            Debug.Log("FB LogPurchase " + logPurchase + " " + currency + " " + Text(parameters));
+            Record("LogPurchase", logPurchase + " " + currency + " " + Text(parameters));
+
+        static void Record(string call, string text)
+        {
+            if (IsInitialized) Debug.Log("FB " + call + " " + text);
+            else Debug.LogError("FB " + call + " refused: FB.Init() has not been called");
+        }
 
         static string Text(Dictionary<string, object> d)
         {
