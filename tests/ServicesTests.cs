@@ -40,7 +40,7 @@ public class ServicesTests
     }
 
     [Fact]
-    public void TheProgramStartsTheAdsWithItsConfigurationAndKeepsTheDailyLimitsAcrossARestart()
+    public void TheProgramStartsTheAdsWithItsConfigurationReportsEachAdShownToTheServerAndKeepsTheDailyLimitsAcrossARestart()
     {
         using var world = new World();
         world.Server.Content["mediation"]["limits"]["interstitial"] = 3;
@@ -54,6 +54,8 @@ public class ServicesTests
             Assert.Equal("2", Saved("admob_interstitial"));
             World.AssertNoExceptions();
         });
+        Assert.Equal("{\"userId\":\"0\",\"location\":\"In-Game Leaving Bank\",\"adType\":\"Interstitial\",\"adMediator\":\"admob\"}",
+            world.Server.AdEvents.Single().ToString(Newtonsoft.Json.Formatting.None));
         world.Run(static url =>
         {
             Host.Build(url);

@@ -37,6 +37,7 @@ namespace Server
             AccountRoutes();
             StoryRoutes();
             ShopRoutes();
+            AdRoutes();
             listener.Prefixes.Add("http://127.0.0.1:" + port + "/");
             listener.Start();
             new Thread(Loop) { IsBackground = true }.Start();

@@ -1,5 +1,6 @@
 using System;
 using Assets.Scripts.Api;
+using Assets.Scripts.Helpers;
 using UnityEngine;
 using ThirdParty.Facebook;
 using ThirdParty.Analytics.AdjustSDK;
@@ -52,7 +53,13 @@ namespace ThirdParty.Analytics
 
         public void TrackCustomServerEvent(string pUserId, string pLocation,string pAdType,string pAdMediator)
         {
-       
+            CSRequestHelper request = new CSRequestHelper
+            {
+                Uri = RestApi.getAPI_AdEvent(),
+                Method = "POST",
+                Body = new InputParams { userId = pUserId, location = pLocation, adType = pAdType, adMediator = pAdMediator }
+            };
+            ClientServerManager.SendServerCall(request, delegate (string response) { });
         }
    
 

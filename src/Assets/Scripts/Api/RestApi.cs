@@ -45,6 +45,8 @@ namespace Assets.Scripts.Api
         public static string getAPI_ContactSend() { return Base + "/support/contact"; }
         public static string getAPI_ReportSend() { return Base + "/support/report"; }
 
+        public static string getAPI_AdEvent() { return Base + "/ads/event"; }
+
         public static string getAPI_GetPictures() { return Base + "/pictures"; }
         public static string getAPI_GetOurGames() { return Base + "/games"; }
         public static string getAPI_GetGamePromo() { return Base + "/games/promo"; }
