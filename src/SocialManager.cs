@@ -1,5 +1,7 @@
+using UnityEngine;
+
 /// <summary>
-/// The platform's game services sign-in. There are none off-device, so the user id stays empty.
+/// The platform's game services sign-in, through the engine's social API.
 /// </summary>
 public class SocialManager
 {
@@ -16,10 +18,11 @@ public class SocialManager
 
     public void AuthenticateUser()
     {
+        Social.localUser.Authenticate(success => Debug.Log("Social authenticated: " + success));
     }
 
     public string GetUserID()
     {
-        return string.Empty;
+        return Social.localUser.id;
     }
 }
