@@ -198,6 +198,8 @@ public class InAppPurchaseScreen : MonoBehaviour {
         canvasGroup.alpha = 0f;
         this.fromGamePlay = fromGamePlay;
         EnableDisableObject(true);
+        // A logout empties the list, so it is loaded again here.
+        if (bankDataList.Count == 0) LoadBankData();
         rectTransform.DOAnchorPosY(0f, 0.3f).SetEase(Ease.InQuad);
         canvasGroup.DOFade(1f, 0.3f);
     }

@@ -37,6 +37,8 @@ public class LanguageScreen : MonoBehaviour
         gameObject.SetActive(value);
         if (value)
         {
+            // ResetData empties the rows after a change and a logout, so they are built again.
+            if (langObjects.Count == 0) OnLoadGameData();
             // Remembers the toggle that was on when the picker opened, so Cancel can go back to
             // it.
             preselected = tglGroup.ActiveToggles().FirstOrDefault();

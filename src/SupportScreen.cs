@@ -138,6 +138,8 @@ public class SupportScreen : MonoBehaviour
   public void OpenSupportScreen()
   {
     EnableDisableObject(true);
+    // A logout empties the questions, so they are loaded again here.
+    if (faqList.Count == 0) LoadFAQQuestions();
     canvasGroup.alpha = 0.0f;
     rectTransform.DOAnchorPosY(0.0f, 0.3f).SetEase(Ease.InQuad);
     canvasGroup.DOFade(1.0f, 0.3f);

@@ -197,6 +197,20 @@ public class AccountTests
     });
 
     [Fact]
+    public void AfterALogoutTheBankAndSupportListTheirItemsAgain() => World.Play(static url =>
+    {
+        Host.Build(url);
+        PlayAsGuest();
+        Do("click ChapterScreen.SettingsButtonClickEvent", "click SettingsScreen.LogoutClickEvent");
+        PlayAsGuest();
+        Do("click ChapterScreen.MenuButtonClickEvent", "click MenuScreen.BankClickEvent");
+        Assert.Contains("InAppPurchaseScreen: Handful of PA | 10 | 0.99 | Chest of PA", Host.Show());
+        Do("click InAppPurchaseScreen.CloseClickEvent", "click ChapterScreen.SettingsButtonClickEvent", "click SettingsScreen.SupportClickEvent");
+        Assert.Contains("SupportScreen: Contact us | Report a problem | How do I earn PA?", Host.Show());
+        World.AssertNoExceptions();
+    });
+
+    [Fact]
     public void LanguageChangeClearsTheAvatarCacheAndReloadsTheTexts() => World.Play(static url =>
     {
         using var requests = new Requests();
