@@ -13,8 +13,8 @@ public class DisplayLanguage : MonoBehaviour
 
 		tgl.group = tglGroup;
 
-		// Only the language equal to defaultLang starts on; the toggle group keeps one selected.
-		if (name == LangaugeList.defaultLang)
+		// Only the current language starts on; the toggle group keeps one selected.
+		if (name == Utils.GetLocaleCode())
 		{
 			tgl.isOn = true;
 		}

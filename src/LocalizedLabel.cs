@@ -30,13 +30,10 @@ public class LocalizedLabel : MonoBehaviour
     }
 
     /// <summary>
-    /// Until the dictionary loads, the text waits for OnLoadGameData instead.
+    /// Takes the text in the current language; GetValueForKey loads the dictionary when needed.
     /// </summary>
     void OnEnable() {
-        if (LocalizationManager.SharedInstance.IsDictionaryLoaded())
-        {
-            SetTextFromKey();
-        }
+        SetTextFromKey();
     }
 
     void OnDestroy() {

@@ -79,6 +79,8 @@ public class MyAccountScreen : MonoBehaviour
         {
             inputFieldUserName.text = GameManager.Instance.getGameData().Username;
         }        
+        flag.sprite = Resources.Load<Sprite>("Flags/" + Utils.GetLocaleCode());
+        Language.text = Utils.GetLanguageName(Utils.GetLocaleCode());
 	}
 
 	public void EnableDisableObject(bool value)
@@ -95,8 +97,6 @@ public class MyAccountScreen : MonoBehaviour
         {
             logoRatio.aspectRatio = (float)imgLogo.sprite.texture.width / (float)imgLogo.sprite.texture.height;
         }
-        flag.sprite = Resources.Load<Sprite>("Flags/" + LangaugeList.defaultLang);
-        Language.text = Utils.GetLanguageName(LangaugeList.defaultLang);
 		// Start hidden so that the first OpenMyAccountScreen call has a position to slide up from.
 		rectTransform.anchoredPosition = hiddenPosition;
     }
@@ -208,6 +208,7 @@ public class MyAccountScreen : MonoBehaviour
 	public void CloseFromLanguageScreen()
 	{
 		ChapterScreen.instance.EnableDisableObject(true);
+		ChapterScreen.instance.CustomInit();
 		rectTransform.DOAnchorPosY(hiddenPosition.y, 0.3f).SetEase(Ease.OutQuad);
 		canvasGroup.DOFade(0, 0.5f);
 		Invoke("WaitAndDisable", 0.75f);

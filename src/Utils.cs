@@ -13,13 +13,9 @@ public static class Utils
         return PlayerPrefs.GetString(LocaleKey, string.IsNullOrEmpty(LangaugeList.defaultLang) ? "en" : LangaugeList.defaultLang);
     }
 
-    /// <summary>
-    /// Also makes it the language the language list and My Account show as current.
-    /// </summary>
     public static void SetLocaleCode(string code)
     {
         PlayerPrefs.SetString(LocaleKey, code);
-        LangaugeList.defaultLang = code;
     }
 
     public static string GetLanguageName(string code)

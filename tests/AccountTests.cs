@@ -211,6 +211,43 @@ public class AccountTests
     });
 
     [Fact]
+    public void LanguageChangedTwiceListsTheLanguagesEachTimeAndRelabels() => World.Play(static url =>
+    {
+        Host.Build(url);
+        Do("click TitleScreen.LanguageClickEvent", "toggle DisplayLanguage#2.tgl on", "click LanguageScreen.UpdateLanguageClickEvent",
+            "click PopupScreen.OnButtonClickEvent 0");
+        Assert.StartsWith("TitleScreen: JOUER", Host.Show());
+        PlayAsGuest();
+        Assert.StartsWith("ChapterScreen: Chapitre 1", Host.Show());
+        OpenMyAccount();
+        Do("click MyAccountScreen.ChangeLanguageClickEvent");
+        Assert.Contains("MyAccountScreen: Français | Ton ID", Host.Show());
+        Assert.Contains("LanguageScreen: English | Français", Host.Show());
+        Do("toggle DisplayLanguage#1.tgl on", "click LanguageScreen.UpdateLanguageClickEvent");
+        Assert.StartsWith("ChapterScreen: Chapter 1", Host.Show());
+        World.AssertNoExceptions();
+    });
+
+    [Fact]
+    public void ARestartKeepsTheSavedLanguageCurrent()
+    {
+        using var world = new World();
+        world.Run(static url => { Host.Build(url); Do("click TitleScreen.LanguageClickEvent", "toggle DisplayLanguage#2.tgl on", "click LanguageScreen.UpdateLanguageClickEvent"); });
+        world.Run(static url =>
+        {
+            Host.Build(url);
+            Assert.StartsWith("TitleScreen: JOUER", Host.Show());
+            Do("click TitleScreen.LanguageClickEvent");
+            Assert.Equal(new[] { false, true }, LanguageScreen.instance.langObjects.Select(o => o.GetComponent<DisplayLanguage>().tgl.isOn));
+            Do("click LanguageScreen.CancelClickEvent");
+            PlayAsGuest();
+            OpenMyAccount();
+            Assert.StartsWith("MyAccountScreen: Français | Ton ID", Host.Show());
+            World.AssertNoExceptions();
+        });
+    }
+
+    [Fact]
     public void LanguageChangeClearsTheAvatarCacheAndReloadsTheTexts() => World.Play(static url =>
     {
         using var requests = new Requests();
