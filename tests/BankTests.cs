@@ -132,6 +132,25 @@ public class BankTests
     }
 
     [Fact]
+    public void AHandWrittenPendingReceiptCreditsNothing()
+    {
+        using var world = new World();
+        world.Run(static url =>
+        {
+            StartAsGuest(url);
+            File.WriteAllText(Path.Combine(Application.persistentDataPath, "IAP.txt"), "com.program.pa.large forged-token tx-1\n");
+        });
+        world.Run(static url =>
+        {
+            Host.Build(url);
+            Assert.Contains("Popup: Error | The store did not issue this receipt.", Host.Show());
+            Assert.Equal(5, GameManager.Instance.getGameData().EnergyPremium);
+            Assert.DoesNotContain(EngineLoop.Log, l => l.Contains("iap_completed"));
+            World.AssertNoExceptions();
+        });
+    }
+
+    [Fact]
     public void FreePaOpensTheCalendarAndRandomChestsWithVideosAndDisposesItsAds() => World.Play(static url =>
     {
         StartAsGuest(url);

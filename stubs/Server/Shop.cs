@@ -1,7 +1,10 @@
 // Stand-in for the game server: free PA rewards, bank, support, memories, our games and promo, dress-up.
+// A purchase is credited only for a receipt the billing stand-in marked (an HMAC of "product|transaction" with the key both hold).
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using System.Security.Cryptography;
+using System.Text;
 using System.Threading;
 using Newtonsoft.Json.Linq;
 
@@ -73,6 +76,8 @@ namespace Server
                 JToken b = Content["bank"].FirstOrDefault(x => (string)x["id"] == c.Str("productId")) ?? throw new Fail("This product does not exist.");
                 string tx = c.Str("transactionId");
                 if (tx == "" || c.Str("purchaseToken") == "") throw new Fail("The purchase receipt is missing.");
+                if (c.Str("purchaseToken") != "receipt-" + Convert.ToHexStringLower(HMACSHA256.HashData(Encoding.UTF8.GetBytes("program-standin-billing"),
+                    Encoding.UTF8.GetBytes(c.Str("productId") + "|" + tx)))) throw new Fail("The store did not issue this receipt.");
                 bool duplicate = !credited.Add(tx);
                 int reward = (int)b["reward"] + (int)b["bonus"];
                 if (!duplicate)

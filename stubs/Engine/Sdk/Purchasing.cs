@@ -1,8 +1,12 @@
 // Stand-in for Unity IAP (UnityEngine.Purchasing): a billing stand-in with no store behind it. It initialises with
 // the asked products (no localized price or currency unless a test puts them in StandInBilling.Prices) and answers
 // every purchase unpaid, unless a test calls StandInBilling.PayNextPurchase(), which makes exactly the next purchase succeed.
+// The receipt of a paid purchase carries the stand-in's own mark (an HMAC of "product|transaction" with a key the server
+// stand-in holds too), so the server stand-in credits no receipt the billing stand-in did not issue.
 using System;
 using System.Collections.Generic;
+using System.Security.Cryptography;
+using System.Text;
 
 namespace UnityEngine.Purchasing
 {
@@ -87,7 +91,8 @@ namespace UnityEngine.Purchasing
                     return;
                 }
                 product.transactionID = "standin-" + Guid.NewGuid().ToString("N");
-                product.receipt = "receipt-" + Guid.NewGuid().ToString("N");
+                product.receipt = "receipt-" + Convert.ToHexStringLower(HMACSHA256.HashData(Encoding.UTF8.GetBytes("program-standin-billing"),
+                    Encoding.UTF8.GetBytes(product.definition.id + "|" + product.transactionID)));
                 listener.ProcessPurchase(new PurchaseEventArgs { purchasedProduct = product });
             });
         }
