@@ -272,7 +272,7 @@ public class InAppPurchaseScreen : MonoBehaviour {
         _SendPurchaseIAPInfo(_productID, _purchaseTokenReceipt, _transactionID);
     }
 
-    void _SendPurchaseIAPInfo(string _productID, string _purchaseTokenReceipt, string _transactionID)
+    public void _SendPurchaseIAPInfo(string _productID, string _purchaseTokenReceipt, string _transactionID)
     {
         RequestHelper newRequest = new RequestHelper
         {

@@ -87,6 +87,11 @@ namespace ThirdParty.IAP
             {
                 OnInAppPurchaseSuccessful(product.definition.id, product.receipt, product.transactionID);
             }
+            else
+            {
+                InAppPurchaseScreen.instance.SavePending(product.definition.id, product.receipt, product.transactionID);
+                InAppPurchaseScreen.instance._SendPurchaseIAPInfo(product.definition.id, product.receipt, product.transactionID);
+            }
             return PurchaseProcessingResult.Complete;
         }
 
