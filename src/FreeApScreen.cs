@@ -408,7 +408,7 @@ public class FreeApScreen : MonoBehaviour
 
 			dailyRewardTimer = r.payload.timer;
 			isDailyRewardLoaded = true;
-			// ChestRewardIsAvailable is raised only on this first response; a timer that reaches
+			// ChestRewardIsAvailable is raised only on a response; a timer that reaches
 			// zero later in Update does not raise it.
 			if (r.payload.timer <= 0)
 			{
@@ -871,6 +871,7 @@ public class FreeApScreen : MonoBehaviour
 			// it is true and the list would not reload after the claim.
 			isCalendarChestLoaded = false;
 			LoadCalendarChest();
+			_checkDailyReward();
 		}
 		else // random chest
 		{

@@ -212,7 +212,7 @@ public class BankTests
     }
 
     [Fact]
-    public void ErrorRepliesAreShownAndAnUnreadableChestReplyOffersRetry()
+    public void AnUnreadableChestReplyOffersRetryAndAClaimedDailyChestShowsTheTimeLeft()
     {
         using var world = new World();
         world.Server.NextChestReply = "<html>Service unavailable</html>";
@@ -227,9 +227,9 @@ public class BankTests
             Host.Execute("click FreeApScreen.OpenDailyEarningClickEvent");
             Host.Execute("click PopupScreen.OnButtonClickEvent 0");
             Host.Execute("wait 8");
+            Assert.StartsWith("03:59:", Text("dailyRewardTimerText"));
             Host.Execute("click FreeApScreen.OpenDailyEarningClickEvent");
-            Host.Execute("click PopupScreen.OnButtonClickEvent 0");
-            Assert.Contains("Popup: Error | The daily chest is not open yet.", Host.Show());
+            Assert.DoesNotContain("Popup:", Host.Show());
             World.AssertNoExceptions();
         });
     }
