@@ -67,6 +67,7 @@ public class GamePlayScreen : MonoBehaviour
 	public void UpdateOpenChildObject()
 	{
 		isOpenChildObject = false;
+		Assets.Scripts.DressUp.DressUpScreen.isOpenChildObject = false;
 	}
 
 	/// <summary>

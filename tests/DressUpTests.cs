@@ -128,6 +128,19 @@ public class DressUpTests
     });
 
     [Fact]
+    public void BackClosesDressUpAfterTheBank() => World.Play(static url =>
+    {
+        StartAsGuest(url);
+        // Short hair (16) at full price leaves 9 PA; the skirt (12) then opens the bank.
+        Do("click ChapterScreen.MenuButtonClickEvent", "click MenuScreen.DressUpClickEvent", "wait 2", "click DressUpScreen.OnItemClick 5",
+            "click DressUpPopupScreen.OnButtonClickEvent 1", "click PopupScreen.OnButtonClickEvent 0", "click DressUpScreen.OnItemClick 9");
+        Assert.Contains("InAppPurchaseScreen:", Host.Show());
+        Do("click InAppPurchaseScreen.CloseClickEvent", "key escape");
+        Assert.StartsWith("ChapterScreen:", Host.Show());
+        World.AssertNoExceptions();
+    });
+
+    [Fact]
     public void TheDollShowsAfterASkinAndEachClothesButtonDressesItAndStaysLocked() => World.Play(static url =>
     {
         Host.Build(url);
