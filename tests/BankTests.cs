@@ -132,6 +132,25 @@ public class BankTests
     }
 
     [Fact]
+    public void AHandWrittenPendingReceiptCreditsNothing()
+    {
+        using var world = new World();
+        world.Run(static url =>
+        {
+            StartAsGuest(url);
+            File.WriteAllText(Path.Combine(Application.persistentDataPath, "IAP.txt"), "com.program.pa.large forged-token tx-1\n");
+        });
+        world.Run(static url =>
+        {
+            Host.Build(url);
+            Assert.Contains("Popup: Error | The store did not issue this receipt.", Host.Show());
+            Assert.Equal(5, GameManager.Instance.getGameData().EnergyPremium);
+            Assert.DoesNotContain(EngineLoop.Log, l => l.Contains("iap_completed"));
+            World.AssertNoExceptions();
+        });
+    }
+
+    [Fact]
     public void FreePaOpensTheCalendarAndRandomChestsWithVideosAndDisposesItsAds() => World.Play(static url =>
     {
         StartAsGuest(url);
@@ -193,7 +212,7 @@ public class BankTests
     }
 
     [Fact]
-    public void ErrorRepliesAreShownAndAnUnreadableChestReplyOffersRetry()
+    public void AnUnreadableChestReplyOffersRetryAndAClaimedDailyChestShowsTheTimeLeft()
     {
         using var world = new World();
         world.Server.NextChestReply = "<html>Service unavailable</html>";
@@ -208,9 +227,9 @@ public class BankTests
             Host.Execute("click FreeApScreen.OpenDailyEarningClickEvent");
             Host.Execute("click PopupScreen.OnButtonClickEvent 0");
             Host.Execute("wait 8");
+            Assert.StartsWith("03:59:", Text("dailyRewardTimerText"));
             Host.Execute("click FreeApScreen.OpenDailyEarningClickEvent");
-            Host.Execute("click PopupScreen.OnButtonClickEvent 0");
-            Assert.Contains("Popup: Error | The daily chest is not open yet.", Host.Show());
+            Assert.DoesNotContain("Popup:", Host.Show());
             World.AssertNoExceptions();
         });
     }
