@@ -944,10 +944,7 @@ namespace ThirdParty.Mediation
 				OnAdClosed ();
 			}
 
-			if (OnRewardedVideoClosed != null)
-			{
-				OnRewardedVideoClosed ();
-			}
+			RaiseRewardedVideoClosed ();
 	    }
 
         private void HandleRewardBasedVideoRewarded(object sender, Reward reward)
