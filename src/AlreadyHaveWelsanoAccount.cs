@@ -209,17 +209,25 @@ public class AlreadyHaveWelsanoAccount : MonoBehaviour
 		AudioManager.Instance.PlayButtonClickedSound();
 
 		// Subscribe before starting the login, so the profile callback cannot fire unheard.
-		// LoginUserWithFB unsubscribes itself, which keeps repeated taps from stacking duplicate
-		// handlers once a profile arrives.
+		// Both handlers unsubscribe both, which keeps repeated taps from stacking duplicate
+		// handlers once a profile arrives or the login fails.
 		FBManager.Instance.OnFacebookProfileLoaded += LoginUserWithFB;
+		FBManager.Instance.OnFacebookProfileError += HandleOnFacebookProfileError;
 
 		FBManager.Instance.LoginWithReadPerm();
     }
+
+	private void HandleOnFacebookProfileError(int code)
+	{
+		FBManager.Instance.OnFacebookProfileLoaded -= LoginUserWithFB;
+		FBManager.Instance.OnFacebookProfileError -= HandleOnFacebookProfileError;
+	}
 
 	private void LoginUserWithFB(string accToken, string fbID, string fbEmail, string fbUsername)
 	{
 		// Unsubscribe first so each click triggers at most one server login.
 		FBManager.Instance.OnFacebookProfileLoaded -= LoginUserWithFB;
+		FBManager.Instance.OnFacebookProfileError -= HandleOnFacebookProfileError;
 
 		_LoginUserWithFB(accToken, fbID, fbEmail, fbUsername);
 	}

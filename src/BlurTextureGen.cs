@@ -67,11 +67,13 @@ using UnityEngine;
 		}
 
         Texture2D blurredTex = new Texture2D(rt.width, rt.height, TextureFormat.RGBA32, true);
-        // ReadPixels reads from RenderTexture.active, which is still rtRef, into a texture the
-        // size of the smaller rt.
+        // ReadPixels reads from RenderTexture.active, so the blurred rt is made active first.
+        RenderTexture.active = rt;
         blurredTex.ReadPixels(new Rect(0, 0, rt.width, rt.height), 0, 0, false);
         blurredTex.Apply();
+        RenderTexture.active = null;
         RenderTexture.ReleaseTemporary(rt);
+        Destroy (rtRef);
         Destroy (blurShader);
         return blurredTex;
     }

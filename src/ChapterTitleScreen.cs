@@ -119,18 +119,16 @@ public class ChapterTitleScreen : MonoBehaviour
 		textFrameShadows.anchorMax = Vector2.one;
 		textFrameShadows.anchoredPosition = Vector2.zero;
 
-		// SetRelative makes both anchors move by -0.5 in y over 1 second, so the frame slides down
-		// by half the parent height.
+		// SetRelative on each tween (a sequence ignores it) makes both anchors move by -0.5 in y over
+		// 1 second, so the frame slides down by half the parent height.
 		DOTween.Sequence()
-			.Join(DOTween.To(() => textFrame.anchorMin, x => textFrame.anchorMin = x, new Vector2(0, -0.5f), 1))
-			.Join(DOTween.To(() => textFrame.anchorMax, x => textFrame.anchorMax = x, new Vector2(0, -0.5f), 1))
-			.SetRelative()
+			.Join(DOTween.To(() => textFrame.anchorMin, x => textFrame.anchorMin = x, new Vector2(0, -0.5f), 1).SetRelative())
+			.Join(DOTween.To(() => textFrame.anchorMax, x => textFrame.anchorMax = x, new Vector2(0, -0.5f), 1).SetRelative())
 			.Play();
 
 		DOTween.Sequence()
-			.Join(DOTween.To(() => textFrameShadows.anchorMin, x => textFrameShadows.anchorMin = x, new Vector2(0, -0.5f), 1))
-			.Join(DOTween.To(() => textFrameShadows.anchorMax, x => textFrameShadows.anchorMax = x, new Vector2(0, -0.5f), 1))
-			.SetRelative()
+			.Join(DOTween.To(() => textFrameShadows.anchorMin, x => textFrameShadows.anchorMin = x, new Vector2(0, -0.5f), 1).SetRelative())
+			.Join(DOTween.To(() => textFrameShadows.anchorMax, x => textFrameShadows.anchorMax = x, new Vector2(0, -0.5f), 1).SetRelative())
 			.Play();
 
 		imgCoverTransparent.transform.DOLocalMoveY(baseCoverPosition.y, 2);

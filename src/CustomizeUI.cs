@@ -46,6 +46,11 @@ public class CustomizeUI : MonoBehaviour
 		ActionEvents.OnLoadGameData += OnLoadGameData;
 	}
 
+	void OnDestroy()
+	{
+		ActionEvents.OnLoadGameData -= OnLoadGameData;
+	}
+
 	void OnLoadGameData()
 	{
 		UpdateColors();

@@ -71,9 +71,8 @@ public class DisplayOurGame : MonoBehaviour
 		imgGameBg.sprite = AssetCache.instance.LoadSprite(localPromoGfx);
 		if(imgGameBg.sprite != null)
 		{
-			// Background ratio is height/width, unlike the logo's width/height; a 1920x1080 image
-			// gives 0.5625.
-			aspectRatio.aspectRatio = (float)imgGameBg.sprite.texture.height / (float)imgGameBg.sprite.texture.width;
+			// Width over height, as the fitter expects; a 1920x1080 image gives 1.78.
+			aspectRatio.aspectRatio = (float)imgGameBg.sprite.texture.width / (float)imgGameBg.sprite.texture.height;
 		}
 
 		//load the promotion gfx logo

@@ -27,6 +27,7 @@ public class DisplaySeason : MonoBehaviour
 		// finalElements stays zero unless the current chapter is in this season, and is then the
 		// chapter count.
 		int currentChapterIndex = -1; int finalElements = 0;
+		hasCurrentChapter = false;
 		for (int i=0; i<chapters.Count; i++)
 		{
 			GameObject chapterObject = Spawner.Spawn ("Chapter");
@@ -37,7 +38,7 @@ public class DisplaySeason : MonoBehaviour
 			chapterObject.transform.SetParent (chapterObjectParent);
 			// Scale and position are reset after reparenting so pooled tiles are not left with old
 			// transforms.
-			chapterObject.transform.localScale = new Vector2 (1f,1f);
+			chapterObject.transform.localScale = new Vector3 (1f,1f,1f);
 			chapterObject.transform.localPosition = Vector3.zero;
 			chapterObject.transform.SetSiblingIndex (i);
 

@@ -51,16 +51,21 @@ public class EndOfChapter : MonoBehaviour
     {
         // Yes Ads
         AudioManager.Instance.PlayButtonClickedSound(null);
-        // Both handlers are added on every Yes click and only removed when the video completes or
-        // closes, so repeated clicks before that can attach duplicate handlers.
+        // Both handlers are added on every Yes click and removed when the video completes or
+        // closes, or does not show.
         MediationManager.Instance.OnRewardedVideoWatchedCompletely += HandleOnVideoWatched;
         MediationManager.Instance.OnRewardedVideoClosed += HandleOnOnVideoClosed;
 
         // The analytics start event is sent only if the video actually begins showing. If it does
-        // not, the handlers stay attached and the dialog stays open.
+        // not, the dialog stays open.
         if (MediationManager.Instance.ShowRewardedVideo(GameManager.Instance.getGameData().GetUserId().ToString(), "end_of_chapter"))
         {
             AnalyticsManager.Instance.TrackContentEvent("rewardVideo_start", "At End of Chapter");
+        }
+        else
+        {
+            MediationManager.Instance.OnRewardedVideoWatchedCompletely -= HandleOnVideoWatched;
+            MediationManager.Instance.OnRewardedVideoClosed -= HandleOnOnVideoClosed;
         }
     }
 

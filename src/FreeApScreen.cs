@@ -79,6 +79,11 @@ public class FreeApScreen : MonoBehaviour
 		InitGrayScaleColors();
 	}
 
+	private void OnDestroy()
+	{
+		ActionEvents.OnLoadGameData -= OnLoadGameData;
+	}
+
 	private void OnDisable()
 	{
 		// Clearing the loaded flags makes Update stop counting down while hidden; the timers are
@@ -488,6 +493,7 @@ public class FreeApScreen : MonoBehaviour
 
 						// do daily mission now
 						if (MediationManager.Instance.ShowRewardedVideo(GameManager.Instance.getGameData().GetUserId().ToString(), "open_calendar_reward_chest")) { AnalyticsManager.Instance.TrackContentEvent("rewardVideo_start", "At Open Calendar Chest"); }
+						else { NoRewardedVideoForDailyReward(); }
 
 						AnalyticsManager.Instance.TrackContentEvent("open_calendar_reward_chest", "[\"rewardVideo\":true]");
 						break;
@@ -581,13 +587,14 @@ public class FreeApScreen : MonoBehaviour
 				 switch (button)
 				 {
 					 case 1: // YES: VIDEO AD
-						 // Each tap on YES adds the handlers again; the completed and closed
-						 // handlers both remove both, so one video end clears one pair.
+						 // The completed and closed handlers both remove both, and so does a
+						 // video that does not show.
 						 MediationManager.Instance.OnRewardedVideoWatchedCompletely += OnRewardedVideoForDailyRewardCompleted;
 						 MediationManager.Instance.OnRewardedVideoClosed += HandleOnRewardedVideoClosedDailyReward;
 
 						 // do daily mission now
 						 if (MediationManager.Instance.ShowRewardedVideo(GameManager.Instance.getGameData().GetUserId().ToString(), "open_daily_reward_chest")) { AnalyticsManager.Instance.TrackContentEvent("rewardVideo_start", "At Open Daily Reward Chest"); }
+						 else { NoRewardedVideoForDailyReward(); }
 
 						 AnalyticsManager.Instance.TrackContentEvent("open_daily_reward_chest", "[\"rewardVideo\":true]");
 						 break;
@@ -610,6 +617,17 @@ public class FreeApScreen : MonoBehaviour
 		_connectRewards(true);
 
 		AnalyticsManager.Instance.TrackContentEvent("rewardVideo_completed", "At Open Calendar Chest");
+	}
+
+	/// <summary>
+	/// No completed or closed callback follows a video that did not show, so the handlers are
+	/// removed here and the popup turns the native ad clicks back on.
+	/// </summary>
+	private void NoRewardedVideoForDailyReward()
+	{
+		MediationManager.Instance.OnRewardedVideoWatchedCompletely -= OnRewardedVideoForDailyRewardCompleted;
+		MediationManager.Instance.OnRewardedVideoClosed -= HandleOnRewardedVideoClosedDailyReward;
+		PopupScreen.instance.DisplayPopupClickEvent(LocalizationManager.SharedInstance.GetValueForKey("NO_VIDEO_ADS_TITLE", false), LocalizationManager.SharedInstance.GetValueForKey("NO_VIDEO_ADS_BODY", false), this);
 	}
 
 	private void _connectRewards(bool isVideoWatched)
@@ -762,6 +780,7 @@ public class FreeApScreen : MonoBehaviour
 		AnalyticsManager.Instance.TrackContentEvent("free_pa", string.Empty);
 
 		// cross promo ad
+		CrossPromoBanner.OnAdLoaded -= CrossPromoBanner_OnAdLoaded;
 		CrossPromoBanner.OnAdLoaded += CrossPromoBanner_OnAdLoaded;
 		CrossPromoBanner.LoadAd(bannerAdParent);
 	}

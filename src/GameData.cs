@@ -115,7 +115,7 @@ public class GameData // NOTE : not a Unity Object
         // null until login or restore.
         authTokenHeader = new Dictionary<string, string> { { "Authorization", "Bearer " + AuthToken } };
 
-        // With no user object the account counts as a non-guest with empty name and email, and
+        // With no user object the account counts as a guest with empty name and email, and
         // userId keeps its earlier value.
         if (lr.payload.user != null) { // user account empty if lo gged as guest
             IsGuestUser = lr.payload.user.guest;
@@ -124,7 +124,7 @@ public class GameData // NOTE : not a Unity Object
             Username = lr.payload.user.username;
             EmailId = lr.payload.user.email;
         } else {
-            IsGuestUser = false;
+            IsGuestUser = true;
             isEmailConfirmed = false;
             Username = string.Empty;
             EmailId = string.Empty;

@@ -36,12 +36,12 @@ public class GameManager : MonoBehaviour {
     public static GameManager Instance = null;
     void Awake () {
         
-        // A duplicate is destroyed, but the rest of Awake still runs and replaces the kept
-        // instance's GameData.
+        // A duplicate is destroyed and goes no further, so the kept instance keeps its GameData.
         if (Instance == null) {
             Instance = this;
         }else if (Instance != this) {
             Destroy(gameObject);
+            return;
         }
         DontDestroyOnLoad(gameObject);
 
@@ -271,12 +271,13 @@ public class GameManager : MonoBehaviour {
 			using (AndroidJavaClass player = new AndroidJavaClass("com.unity3d.player.UnityPlayer"))
 			{
 				try{
-					AndroidJavaObject activity = player.GetStatic<AndroidJavaObject>("currentActivity");
-					AndroidJavaClass settingsClass = new AndroidJavaClass("android.provider.Settings$System");
+					using AndroidJavaObject activity = player.GetStatic<AndroidJavaObject>("currentActivity");
+					using AndroidJavaClass settingsClass = new AndroidJavaClass("android.provider.Settings$System");
+					using AndroidJavaObject resolver = activity.Call<AndroidJavaObject>("getContentResolver");
 
 					int result = settingsClass.CallStatic<int>(
 						"getInt",
-						activity.Call<AndroidJavaObject>("getContentResolver"),
+						resolver,
 						"accelerometer_rotation");
 
 					return result == 1;

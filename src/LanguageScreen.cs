@@ -164,9 +164,12 @@ public class LanguageScreen : MonoBehaviour
             {
                 tgl.isOn = false;
             }
-            // preselected is taken when the picker opens. If no toggle was on then, it is null
-            // here.
-            preselected.isOn = true;
+            // preselected is taken when the picker opens. If no toggle was on then, none is
+            // turned back on.
+            if (preselected != null)
+            {
+                preselected.isOn = true;
+            }
         }
         EnableDisableObject(false);
     }

@@ -53,6 +53,11 @@ public class LoginScreen : MonoBehaviour
 		EnableDisableObject(false);
 	}
 
+    private void OnDestroy()
+    {
+        ActionEvents.OnLoadGameData -= OnLoadGameData;
+    }
+
     void OnLoadGameData()
     {
         bg.sprite = Resources.Load<Sprite>("Default/homepage-background");
@@ -137,6 +142,7 @@ public class LoginScreen : MonoBehaviour
             else
             {
 					LoadingPanel.instance.EnableDisableObject(false);
+					LoadingPanel.instance.EnableSplashBackground(false);
 					if (loginResponse.errors != null && loginResponse.errors.Count > 0)
 					{
 
@@ -223,11 +229,13 @@ public class LoginScreen : MonoBehaviour
             }
             else
             {
+                LoadingPanel.instance.EnableDisableObject(false);
+                LoadingPanel.instance.EnableSplashBackground(false);
                 if (GameManager.Instance.Response_HasErrors(loginResponse))
                 {   
                     // Errors are shown only when Response_HasErrors reports them; otherwise a
-                    // failed login ends without a message.
-                    GameManager.Instance.Response_ShowErrors("getAPI_FbLoginUser", loginResponse, true);
+                    // failed login ends without a message. OK stays on this screen: no one is signed in.
+                    GameManager.Instance.Response_ShowErrors("getAPI_FbLoginUser", loginResponse, false);
                     return;
                 }           
             }

@@ -60,6 +60,12 @@ public class MenuScreen : MonoBehaviour
 
         EnableDisableObject(false);
     }
+
+	private void OnDestroy()
+	{
+		ActionEvents.OnLoadGameData -= OnLoadGameData;
+		ActionEvents.OnLogoutPlayer -= OnLogoutPlayer;
+	}
 	#endregion UNITY_CALLBACKS
 
 	public void EnableDisableObject(bool value)

@@ -184,6 +184,10 @@ public class MyAccountScreen : MonoBehaviour
 
 	public void OpenMyAccountScreen()
 	{
+		// A close still under way would hide the screen again.
+		CancelInvoke("WaitAndDisable");
+		rectTransform.DOKill();
+		canvasGroup.DOKill();
 		EnableDisableObject(true);
 		canvasGroup.alpha = 0;
 

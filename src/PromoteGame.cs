@@ -56,7 +56,7 @@ public class PromoteGame : MonoBehaviour
 				if (success && this.promote == promote)
 				{
 					imgGameBg.sprite = AssetCache.instance.LoadSprite(localGfx);
-					aspectRatio.aspectRatio = (float)imgGameBg.sprite.texture.height / (float)imgGameBg.sprite.texture.width;
+					aspectRatio.aspectRatio = (float)imgGameBg.sprite.texture.width / (float)imgGameBg.sprite.texture.height;
 				}
 			}, false, localGfx);
 		}

@@ -70,9 +70,7 @@ public class SettingsScreen : MonoBehaviour
     }
     else
     {
-      // This tween goes to zero, the shown position, not to hiddenPosition. The panel only leaves
-      // view because WaitAndDisable snaps it there.
-      rectTransform.DOAnchorPosY(0.0f, 0.3f).SetEase(Ease.InQuad);
+      rectTransform.DOAnchorPosY(hiddenPosition.y, 0.3f).SetEase(Ease.InQuad);
       // The 0.45 s delay is longer than the 0.3 s tween, so the object is not disabled
       // mid-animation; disabling would stop the tween.
       Invoke("WaitAndDisable", 0.45f);

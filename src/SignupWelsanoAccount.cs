@@ -142,10 +142,17 @@ public class SignupWelsanoAccount : MonoBehaviour
   {
     AudioManager.Instance.PlayButtonClickedSound();
 
-    // Handlers are added on every tap and removed only when a profile loads. Repeated taps before
-    // that can register LoginUserWithFB more than once.
+    // Handlers are added on every tap and removed when a profile loads or the login fails, so
+    // each tap gets one callback.
     FBManager.Instance.OnFacebookProfileLoaded += LoginUserWithFB;
+    FBManager.Instance.OnFacebookProfileError += HandleOnFacebookProfileError;
     FBManager.Instance.LoginWithReadPerm();
+  }
+
+  void HandleOnFacebookProfileError(int code)
+  {
+    FBManager.Instance.OnFacebookProfileLoaded -= LoginUserWithFB;
+    FBManager.Instance.OnFacebookProfileError -= HandleOnFacebookProfileError;
   }
 
   public void OpenSignUpWelsanoAccount()
@@ -219,6 +226,7 @@ public class SignupWelsanoAccount : MonoBehaviour
   {
     // Unsubscribing first makes each tap's subscription handle at most one profile load.
     FBManager.Instance.OnFacebookProfileLoaded -= LoginUserWithFB;
+    FBManager.Instance.OnFacebookProfileError -= HandleOnFacebookProfileError;
     LoadingPanel.instance.EnableDisableObject(true, false);
     _LoginUserWithFB(accToken, fbID, fbEmail, fbUsername);
   }

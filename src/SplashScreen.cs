@@ -96,8 +96,7 @@ public class SplashScreen : MonoBehaviour
     ClientServerManager.SendServerCall(currentRequest, (string response) =>
     {
       ConfigBig.RootObject _responseObject = JsonUtility.FromJson<ConfigBig.RootObject>(response);
-      // These checks only report errors; execution continues and still dereferences payload.game
-      // below.
+      // These checks report errors; the retry popup then asks for the configuration again.
       if (_responseObject == null)
       {
         ErrorReporting.Send(currentRequest, response, "ERR01 rootObject==null");
@@ -109,6 +108,11 @@ public class SplashScreen : MonoBehaviour
       else if (_responseObject.payload.game == null)
       {
         ErrorReporting.Send(currentRequest, response, "ERR03 rootObject.payload.game==null");
+      }
+      if (_responseObject?.payload?.game == null)
+      {
+        GameManager.Instance.Response_ErrorRetry(0, LoadDataFromServer);
+        return;
       }
 
       // clear cache if update

@@ -3,6 +3,7 @@ using System.IO;
 using System.Linq;
 using System.Net.Http;
 using System.Reflection;
+using Newtonsoft.Json.Linq;
 using UnityEngine;
 using Xunit;
 using static Steps;
@@ -244,6 +245,19 @@ public class AccountTests
             PlayAsGuest();
             OpenMyAccount();
             Assert.StartsWith("MyAccountScreen: Français | Ton ID", Host.Show());
+            World.AssertNoExceptions();
+        });
+        // The server no longer offers French: the picker opens with no row on, and Cancel after a pick closes it.
+        var languages = world.Server.Content["config"]["game"]["ux"]["languages"];
+        languages["availables"] = new JArray(languages["availables"][0]);
+        languages["items"] = new JArray("en");
+        world.Run(static url =>
+        {
+            Host.Build(url);
+            Do("click PopupScreen.OnButtonClickEvent 0");   // the promoted game
+            OpenMyAccount();
+            Do("click MyAccountScreen.ChangeLanguageClickEvent", "toggle DisplayLanguage#1.tgl on", "click LanguageScreen.CancelClickEvent");
+            Assert.False(Shown(LanguageScreen.instance));
             World.AssertNoExceptions();
         });
     }

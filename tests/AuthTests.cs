@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
+using System.Linq;
 using System.Net.Http;
 using System.Text;
 using Assets.Scripts.Api;
@@ -13,6 +14,8 @@ using static Steps;
 public class AuthTests
 {
     static string Text(string key) => LocalizationManager.SharedInstance.GetValueForKey(key);
+
+    static bool Splash => LoadingPanel.instance.GetComponentsInChildren<UnityEngine.UI.Image>(true).Single(i => i.name == "imgSplashBackground").gameObject.activeSelf;
 
 
 
@@ -149,7 +152,7 @@ public class AuthTests
         Assert.Equal(Text("PASSWORD_TOO_SHORT"), Popup);   // not the server's "Wrong password."
         Do("click PopupScreen.OnButtonClickEvent 1", "type LoginScreen.inputPassword abcd", "click LoginScreen.SignInWithWelsanoAccountClickEvent");
         Assert.Equal("Wrong password.", Popup);
-        Assert.False(Shown(LoadingPanel.instance));
+        Assert.False(Shown(LoadingPanel.instance) || Splash);
         Assert.False(Data.IsUserLoggedIn());
         Do("click PopupScreen.OnButtonClickEvent 1", "type LoginScreen.inputPassword secret", "click LoginScreen.SignInWithWelsanoAccountClickEvent");
         Assert.StartsWith("ChapterScreen:", Host.Show());
@@ -186,6 +189,12 @@ public class AuthTests
         Assert.Contains("HandleOnFacebookProfileError = " + ThirdParty.Facebook.FBManager.ERROR_LOGIN_CANCELLED,
             Host.Execute("click LoginScreen.LoginWithFacebookClickEvent"));
         Assert.False(Data.IsUserLoggedIn());
+        Environment.SetEnvironmentVariable("FB_TEST_USER", "|nobody@example.org|Nobody");   // refused by the server
+        Do("click LoginScreen.LoginWithFacebookClickEvent");
+        Assert.Equal("The Facebook id is missing.", Popup);
+        Assert.False(Shown(LoadingPanel.instance) || Splash);
+        Do("click PopupScreen.OnButtonClickEvent 1");
+        Assert.Equal("TitleScreen: PLAY\nLoginScreen: Login with Facebook\n", Host.Show());
         Environment.SetEnvironmentVariable("FB_TEST_USER", "fb42|dan@example.org|Dan");
         Do("click LoginScreen.LoginWithFacebookClickEvent");
         Assert.StartsWith("ChapterScreen:", Host.Show());
@@ -200,8 +209,11 @@ public class AuthTests
         PlayAsGuest();
         int avatar = Data.GetAvatarId();
         OpenMyAccount();
+        Do("click MyAccountScreen.DontHaveWelsanoClickEvent", "click SignupWelsanoAccount.SignUpWithFacebookClickEvent");   // cancelled
+        Assert.Null(typeof(ThirdParty.Facebook.FBManager).GetField("OnFacebookProfileLoaded", System.Reflection.BindingFlags.Instance
+            | System.Reflection.BindingFlags.NonPublic).GetValue(ThirdParty.Facebook.FBManager.Instance));   // no sign-up left waiting for a profile
         Environment.SetEnvironmentVariable("FB_TEST_USER", "fb7|eve@example.org|Eve");
-        Do("click MyAccountScreen.DontHaveWelsanoClickEvent", "click SignupWelsanoAccount.SignUpWithFacebookClickEvent");
+        Do("click SignupWelsanoAccount.SignUpWithFacebookClickEvent");
         Assert.StartsWith("ChapterScreen:", Host.Show());
         Assert.False(Data.IsGuestUser);
         Assert.Equal(avatar, Data.GetAvatarId());
@@ -297,6 +309,10 @@ public class AuthTests
             Host.Build(url);
             Assert.StartsWith("ChapterScreen:", Host.Show());
             Assert.True(Data.IsGuestUser);
+            var data = Data;
+            new GameObject("GameManager").AddComponent<GameManager>();   // a scene with its own GameManager
+            EngineLoop.Run(0.5f);
+            Assert.Same(data, Data);
             World.AssertNoExceptions();
             Http("DELETE", url + "/auth", null, Data.AuthToken);   // signed out elsewhere
         });
@@ -319,7 +335,7 @@ public class AuthTests
     }
 
     [Fact]
-    public void AServerThatStopsAnsweringOffersRetry()
+    public void AServerThatStopsAnsweringOrAConfigurationWithoutTheGameOffersRetry()
     {
         using var world = new World();
         world.Server.Dispose();
@@ -328,6 +344,9 @@ public class AuthTests
             Host.Build(url);
             Assert.Equal(Text("NETWORK_PROBLEM_RETRY_ASK"), Popup);
             using var server = Server.GameServer.Start(new Uri(url).Port);
+            server.NextConfigReply = "{\"status\":\"success\",\"payload\":{}}";
+            Do("click PopupScreen.OnButtonClickEvent 1");
+            Assert.Equal(Text("NETWORK_PROBLEM_RETRY_ASK"), Popup);
             Do("click PopupScreen.OnButtonClickEvent 1");
             Assert.StartsWith("TitleScreen:", Host.Show());
             World.AssertNoExceptions();

@@ -207,6 +207,24 @@ public class BankTests
             Host.Execute("click PopupScreen.OnButtonClickEvent 1");
             Host.Execute("wait 5");
             Assert.Contains("Day 2 | 5 | 5 | OPEN", Host.Show());
+
+            // The calendar and daily chests with no video say so, and give the ad its clicks back.
+            var ad = FreeApScreen.instance.GetComponentsInChildren<NativeAdView>(true).Single().button;
+            foreach (var chest in new[] { "ClaimCalendarChestClickEvent", "OpenDailyEarningClickEvent" })
+            {
+                Host.Execute("click FreeApScreen." + chest);
+                Host.Execute("click PopupScreen.OnButtonClickEvent 1");
+                Assert.Contains("Popup: No video |", Host.Show());
+                Assert.False(ad.interactable);
+                Host.Execute("click PopupScreen.OnButtonClickEvent 1");
+                Assert.True(ad.interactable);
+            }
+            // A later video, for the random chest, claims neither of them.
+            StandIns.AdStandIn.Fill = true;
+            Host.Execute("click FreeApScreen.OpenSafeWinsClickEvent");
+            Host.Execute("wait 5");
+            Assert.Contains("Day 2 | 5 | 5 | OPEN", Host.Show());
+            Assert.Equal("OPEN", Text("dailyRewardTimerText"));
             World.AssertNoExceptions();
         });
     }

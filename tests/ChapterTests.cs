@@ -53,6 +53,7 @@ public class ChapterTests
         Assert.Equal(0f, SeasonScroll(0));
         Assert.Equal("20/20 5", MenuScreen.instance.txtEnergy.text + " " + MenuScreen.instance.txtEnergyPremium.text);
         Assert.True(ChapterScreen.instance.chestAnimation.activeSelf);
+        Assert.Equal(2f, PromoteGame.instance.aspectRatio.aspectRatio);   // the landscape art, width over height
         Assert.Contains("OpenURL: https://play.google.com/store/apps/details?id=com.program.starlight", Host.Execute("click PromoteGame.PromoteClickEvent"));
         World.AssertNoExceptions();
     });
@@ -78,6 +79,9 @@ public class ChapterTests
         Host.Execute("click ChapterScreen.PlayButtonClickEvent");
 
         Assert.StartsWith("ChapterTitleScreen: Chapter 1 | New in Town", Host.Show());
+        // The text frame and its shadow slid down by half the card: their anchors moved by -0.5.
+        foreach (var frame in new[] { ChapterTitleScreen.instance.textFrame, ChapterTitleScreen.instance.textFrameShadows })
+            Assert.Equal((0f, 0.5f), (frame.anchorMin.y, frame.anchorMax.y));
         Assert.True((bool)Api(url, "GET", "chapters/groups")["payload"]["chapter"]["can_continue"]);
         Host.Execute("key escape");
         Host.Execute("click DisplayChapter#2.PlayButtonClickEvent");
@@ -203,6 +207,7 @@ public class ChapterTests
     [Fact]
     public void AtTheEndOfAChapterYesWatchesAVideoAddsThePaAndOpensTheNextChapter() => World.Play(static url =>
     {
+        StandIns.AdStandIn.Fill = false;   // no video loads at first
         StartAsGuest(url);
         Advance(url, 1, "", "Ann", "2");
         PlayCurrent();
@@ -211,6 +216,9 @@ public class ChapterTests
         Host.Execute("wait 1");
         Assert.Contains("EndOfChapter: Watch a video to get 5 PA!", Host.Show());
 
+        Host.Execute("click EndOfChapter.OnYesClickEvent");   // no video to show: the dialog stays, and Yes can be tapped again
+        Assert.Contains("EndOfChapter: Watch a video to get 5 PA!", Host.Show());
+        StandIns.AdStandIn.Fill = true;
         Host.Execute("click EndOfChapter.OnYesClickEvent");
         Assert.Contains("Popup: End of chapter | Your reward has been added. | buttons: [OK]", Host.Show());
         Assert.Equal(25, (int)Avatar(url)["energy_daily"]);

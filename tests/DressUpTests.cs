@@ -128,6 +128,23 @@ public class DressUpTests
     });
 
     [Fact]
+    public void AVideoThatDoesNotShowBuysNothingThenOrOnALaterVideo() => World.Play(static url =>
+    {
+        StandIns.AdStandIn.Fill = false;
+        StartAsGuest(url);
+        int owned = Api(url, "GET", "dressup/owned")["payload"]["dressing"].Count();
+        // Short hair (16) with a video, when none can show.
+        Do("click ChapterScreen.MenuButtonClickEvent", "click MenuScreen.DressUpClickEvent", "wait 2", "click DressUpScreen.OnItemClick 5",
+            "click DressUpPopupScreen.OnButtonClickEvent 1", "click PopupScreen.OnButtonClickEvent 1", "click DressUpScreen.CloseClickEvent");
+        StandIns.AdStandIn.Fill = true;
+        Assert.True(ThirdParty.Mediation.MediationManager.Instance.ShowRewardedVideo("0", "elsewhere"));
+        EngineLoop.Run(1);
+        Assert.Equal(owned, Api(url, "GET", "dressup/owned")["payload"]["dressing"].Count());
+        Assert.Equal(20, GameManager.Instance.getGameData().EnergyDaily);
+        World.AssertNoExceptions();
+    });
+
+    [Fact]
     public void BackClosesDressUpAfterTheBank() => World.Play(static url =>
     {
         StartAsGuest(url);
@@ -177,6 +194,10 @@ public class DressUpTests
         Press(shorts.gameObject);
         Assert.NotNull(Part<Image>("modelDown").sprite);
         Assert.Equal(new[] { true, true, false }, new[] { hair, shirt, shorts }.Select(b => b.interactable));
+        Assert.Same(hairSprite, Part<Image>("modelHair").sprite);
+        var shirtSprite = Part<Image>("modelTop").sprite;
+        Press(Clothes("Jacket0", 0).gameObject);   // a jacket is worn on top
+        Assert.NotSame(shirtSprite, Part<Image>("modelTop").sprite);
         Assert.Same(hairSprite, Part<Image>("modelHair").sprite);
 
         // The panel slides up once, and back on the next press.
@@ -231,6 +252,7 @@ public class DressUpTests
         var games = Under<DisplayOurGame>("ourGamesParent");
         Assert.Equal(2, games.Length);
         Assert.All(games, g => Assert.True(g.imgGameBg.sprite != null && g.imgGameLogo.sprite != null));
+        Assert.All(games, g => Assert.Equal(2f, g.aspectRatio.aspectRatio));   // the landscape art, width over height
         Assert.Contains("OpenURL: https://play.google.com/store/apps/details?id=com.program.manor", Host.Execute("click DisplayOurGame#2.DicoverButtonClickEvent"));
         World.AssertNoExceptions();
     });

@@ -1,3 +1,4 @@
+using System;
 using System.Collections.Generic;
 using Assets.Scripts.Api;
 using Assets.Scripts;
@@ -6,22 +7,26 @@ namespace GetUsersCurrentAvatar {
     /// <summary>
     /// Without [Serializable], Unity's JsonUtility leaves fields of these nested types unfilled.
     /// </summary>
+    [Serializable]
     public class RewardsCounters
     {
         public int video;
         public int woobi;
     }
 
+    [Serializable]
     public class Notification
     {
         public bool game;
     }
 
+    [Serializable]
     public class MobileData
     {
         public Notification notification;
     }
 
+    [Serializable]
     public class Game
     {
         public bool enable;
@@ -29,18 +34,21 @@ namespace GetUsersCurrentAvatar {
         public int step;
     }
 
+    [Serializable]
     public class Ranking
     {
         public bool enable;
         public int timer;
     }
 
+    [Serializable]
     public class Chest
     {
         public bool enable;
         public int timer;
     }
 
+    [Serializable]
     public class Ads
     {
         public Game game;
@@ -48,6 +56,7 @@ namespace GetUsersCurrentAvatar {
         public Chest chest;
     }
 
+    [Serializable]
     public class Payload
     {
         public int id;
@@ -86,6 +95,7 @@ namespace GetUsersCurrentAvatar {
         public int counterVideoReward;
     }
 
+    [Serializable]
     public class RootObject : poco.BaseRootObject
     {
         public Payload payload;

@@ -1,6 +1,7 @@
 // Stand-in for the game server: sign-in, sessions, accounts, username, configuration, localization, media.
 using System.Collections.Generic;
 using System.Linq;
+using System.Threading;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
 
@@ -8,10 +9,14 @@ namespace Server
 {
     public partial class GameServer
     {
+        /// <summary>Tests: a text the configuration answers once instead of its JSON.</summary>
+        public string NextConfigReply;
+
         void AccountRoutes()
         {
             On("GET", "config", c =>
             {
+                if (Interlocked.Exchange(ref NextConfigReply, null) is string reply) return reply;
                 JObject payload = (JObject)Content["config"].DeepClone();
                 payload["mediation"] = Mediation();
                 // The player's language, when the game sends a known one, is the default.
@@ -21,7 +26,12 @@ namespace Server
             }, false);
             On("GET", @"localization/(\w+)", c => Content["localization"][c.S(1)]?.ToString(Formatting.None)
                 ?? throw new Fail("Unknown language " + c.S(1)) { Code = 404 }, false);
-            On("GET", @"media/(?:icons/)?(\w+)\.png", c => IsMedia(c.S(1)) ? Png : throw new Fail("Unknown media " + c.S(1)) { Code = 404 }, false);
+            On("GET", @"media/(?:icons/)?(\w+)\.png", c => MediaKey(c.S(1)) switch
+            {
+                null => throw new Fail("Unknown media " + c.S(1)) { Code = 404 },
+                "art" => WidePng,
+                _ => Png
+            }, false);
 
             On("PUT", "auth/guest", c =>
             {
@@ -111,8 +121,8 @@ namespace Server
             string token = System.Guid.NewGuid().ToString("N");
             tokens[token] = c.P = p;
             issued[token] = System.DateTime.UtcNow;
-            // A guest's user is empty: the game asks the avatar for its name (and the price to change it).
-            return new { token, user = new { id = p.Guest ? 0 : p.Id, guest = p.Guest, email = p.Email, username = p.Guest ? "" : p.Username, state = p.Guest ? 0 : 1 } };
+            // A guest's reply has no user: the game asks the avatar for its name (and the price to change it).
+            return new { token, user = p.Guest ? null : new { id = p.Id, guest = false, email = p.Email, username = p.Username, state = 1 } };
         }
 
         readonly Dictionary<string, System.DateTime> issued = new();

@@ -133,13 +133,15 @@ namespace Server
 
         static readonly string[] MediaKeys = { "token", "icon", "image", "logo", "art" };
 
-        bool IsMedia(string name) => Content.Descendants().OfType<JProperty>()
-            .Any(p => MediaKeys.Contains(p.Name) && p.Value.Type == JTokenType.String && (string)p.Value == name);
+        /// <summary>The content key that names a media file, or null.</summary>
+        string MediaKey(string name) => Content.Descendants().OfType<JProperty>()
+            .FirstOrDefault(p => MediaKeys.Contains(p.Name) && p.Value.Type == JTokenType.String && (string)p.Value == name)?.Name;
 
-        static readonly byte[] Png = BlankPng();
+        // Promotion art is landscape; the rest is square.
+        static readonly byte[] Png = BlankPng(1, 1), WidePng = BlankPng(2, 1);
 
-        /// <summary>A 1x1 transparent RGBA PNG.</summary>
-        static byte[] BlankPng()
+        /// <summary>A transparent RGBA PNG of that size.</summary>
+        static byte[] BlankPng(uint width, uint height)
         {
             static byte[] Be(uint v) => new[] { (byte)(v >> 24), (byte)(v >> 16), (byte)(v >> 8), (byte)v };
             MemoryStream png = new MemoryStream();
@@ -158,8 +160,8 @@ namespace Server
                 png.Write(Be(~crc));
             }
             MemoryStream pixels = new MemoryStream();
-            using (ZLibStream z = new ZLibStream(pixels, CompressionLevel.Optimal, true)) z.Write(new byte[5]);
-            Chunk("IHDR", Be(1).Concat(Be(1)).Concat(new byte[] { 8, 6, 0, 0, 0 }).ToArray());
+            using (ZLibStream z = new ZLibStream(pixels, CompressionLevel.Optimal, true)) z.Write(new byte[(1 + 4 * width) * height]);
+            Chunk("IHDR", Be(width).Concat(Be(height)).Concat(new byte[] { 8, 6, 0, 0, 0 }).ToArray());
             Chunk("IDAT", pixels.ToArray());
             Chunk("IEND", new byte[0]);
             return png.ToArray();

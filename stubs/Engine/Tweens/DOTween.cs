@@ -68,7 +68,7 @@ namespace DG.Tweening
 		public Sequence Append(Tween t) => Insert(duration, t);
 		public Sequence Join(Tween t) => Insert(last, t);
 
-		internal override void Begin() { foreach (var i in items) i.t.relative |= relative; }
+		internal override void Begin() { }   // SetRelative has no effect on a sequence, as in DOTween
 		internal override void Set(float f)
 		{
 			foreach (var i in items)
@@ -123,6 +123,7 @@ namespace DG.Tweening
 
 	public static class ShortcutExtensions
 	{
+		public static int DOKill(this Component c) => DOTween.running.RemoveAll(t => t.target == c);
 		public static Tween DOFade(this Graphic g, float end, float d) =>
 			DOTween.F(g, () => g.color.a, a => { var c = g.color; c.a = a; g.color = c; }, end, d);
 		public static Tween DOFade(this CanvasGroup g, float end, float d) =>

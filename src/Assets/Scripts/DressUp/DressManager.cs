@@ -76,7 +76,7 @@ namespace Assets.Scripts.DressUp
                 // Random.Range with int arguments excludes the upper bound, so every index from 0
                 // to Length - 1 can be picked. An empty array gives 0 and then an out-of-range
                 // index.
-                modelHair.sprite = spriteJacket[Random.Range(0, spriteJacket.Length)];
+                modelTop.sprite = spriteJacket[Random.Range(0, spriteJacket.Length)];
             }
         }
     }

@@ -1113,6 +1113,11 @@ namespace Assets.Scripts.DressUp {
 
 										if (MediationManager.Instance.ShowRewardedVideo(GameManager.Instance.getGameData().GetUserId().ToString(), "buy_dressup_item_" + item.id)) {
 											AnalyticsManager.Instance.TrackContentEvent("rewardVideo_start", "At Dressup Screen Buy Item with ID = " + item.id);
+										} else {
+											// No event follows a video that did not show.
+											MediationManager.Instance.OnRewardedVideoWatchedCompletely -= HandleOnVideoWatched;
+											MediationManager.Instance.OnRewardedVideoClosed -= HandleOnOnVideoClosed;
+											dressupItem = null;
 										}
 										AnalyticsManager.Instance.TrackContentEvent("buy_dressup_item_" + item.id, "[\"rewardVideo\":true]");
 										break;
@@ -1257,8 +1262,7 @@ namespace Assets.Scripts.DressUp {
 
 		public void ButtonZoomReleased()
 		{
-			// DOTween.Clear kills every tween in the game, not just the zoom tweens.
-			DOTween.Clear();
+			avatarRectTransform.DOKill();
 		}
 
 

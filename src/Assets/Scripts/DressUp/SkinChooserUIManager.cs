@@ -50,12 +50,12 @@ public class SkinChooserUIManager : MonoBehaviour {
        // Five rows fill 99% of the usable height and each cell is 90:120 wide to tall; a height of
        // 1000 gives cells of about 148.5 x 198.
        Vector2 cellSize = new Vector2 (wndHeight * 0.99f / 5f * 90f / 120f, wndHeight * 0.99f / 5f);
-       // controlling horizontal overflow
-       if (cellSize.x * 4f > wndWidth) {
+       // controlling horizontal overflow: four columns and the three gaps between them
+       if (cellSize.x * 7f > wndWidth) {
          // Both axes are divided by the same factor so the 90:120 shape holds while four columns
          // fit the width.
-         cellSize.y /= cellSize.x * 4f / wndWidth;
-         cellSize.x /= cellSize.x * 4f / wndWidth;
+         cellSize.y /= cellSize.x * 7f / wndWidth;
+         cellSize.x /= cellSize.x * 7f / wndWidth;
        }
        // Horizontal spacing equals one cell width, so each column is followed by a gap as wide as
        // itself.
