@@ -8,7 +8,7 @@ using UnityEngine;
 using Xunit;
 using static Steps;
 
-// Issue 8: settings, My Account, support and FAQ, language change.
+// Settings, My Account, support and FAQ, language change.
 public class AccountTests
 {
     static GameObject MergeSection => (GameObject)typeof(MyAccountScreen)

@@ -10,7 +10,7 @@ using UnityEngine;
 using Xunit;
 using static Steps;
 
-// Issue 5 (start-up, title, sign-in, sign-up, recovery, logout, saved session) and issue 3's done-when.
+// Start-up, title, sign-in, sign-up, recovery, logout, saved session.
 public class AuthTests
 {
     static string Text(string key) => LocalizationManager.SharedInstance.GetValueForKey(key);

@@ -5,7 +5,7 @@ using UnityEngine.Purchasing;
 using Xunit;
 using static Steps;
 
-/// <summary>Issue 7: menu, energy, bank and purchases, free PA rewards.</summary>
+/// <summary>Menu, energy, bank and purchases, free PA rewards.</summary>
 public class BankTests
 {
 

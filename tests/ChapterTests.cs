@@ -9,7 +9,7 @@ using UnityEngine;
 using Xunit;
 using static Steps;
 
-// Issue 6: chapter list, starting a chapter, title card, gameplay, end of chapter, in-game options.
+// Chapter list, starting a chapter, title card, gameplay, end of chapter, in-game options.
 public class ChapterTests
 {
 

@@ -9,7 +9,7 @@ using UnityEngine.UI;
 using Xunit;
 using static Steps;
 
-// Issue 9: memories, dress-up, the doll, our games, cross-promotion.
+// Memories, dress-up, the doll, our games, cross-promotion.
 public class DressUpTests
 {
     // Signs in as a guest on a fresh start and waves the rate-us popup away.
