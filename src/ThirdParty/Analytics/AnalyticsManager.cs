@@ -47,7 +47,7 @@ namespace ThirdParty.Analytics
         {
             // The round trip through text in the current culture turns the double into a float,
             // e.g. 4.99 becomes the float nearest 4.99.
-            Facebook.FBAnalyticsManager.SharedInstance.LogPurchaeEvent(float.Parse(price.ToString()), currency, productID);
+            Facebook.FBAnalyticsManager.SharedInstance.LogPurchaseEvent(float.Parse(price.ToString()), currency, productID);
             AdjustManager.SharedInstance.TrackPurchaseEvent(price, currency);
         }
 

@@ -712,21 +712,21 @@ namespace ThirdParty.Mediation
         {
 			List<string> nativeOrder = mediationData.setup.nativeAd.order.android;
 
-			string live = string.Empty;
+			string network = string.Empty;
 			bool isFailback = false;
 
 			if (index >= 0 && index < nativeOrder.Count)
 			{
-				live = nativeOrder [index];
+				network = nativeOrder [index];
 			}
 			else
 			{
-				live = mediationData.setup.nativeAd.failback.android;
+				network = mediationData.setup.nativeAd.failback.android;
 				isFailback = true;
 			}
 
 
-			switch (live)
+			switch (network)
 			{
 			case "facebook":
 				if (mediationData.networks.facebook.nativeAd.limit > 0 || isFailback)
@@ -799,20 +799,20 @@ namespace ThirdParty.Mediation
         {
 			List<string> bannerOrder = mediationData.setup.banner.order.android;
 
-			string live = string.Empty;
+			string network = string.Empty;
 			bool isFailback = false;
 
 			if (index >= 0 && index < bannerOrder.Count)
 			{
-				live = bannerOrder [index];
+				network = bannerOrder [index];
 			}
 			else
 			{
-				live = mediationData.setup.banner.failback.android;
+				network = mediationData.setup.banner.failback.android;
 				isFailback = true;
 			}
 				
-			switch (live)
+			switch (network)
             {
             case "admob":
 				if (mediationData.networks.admob.banner.limit > 0 || isFailback)

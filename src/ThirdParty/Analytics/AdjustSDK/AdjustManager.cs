@@ -49,8 +49,7 @@ namespace ThirdParty.Analytics.AdjustSDK
 			// Null or empty tokens are dropped silently.
 			if (!string.IsNullOrEmpty(eventToken))
 			{
-				var e = new AdjustEvent(eventToken);
-				Adjust.trackEvent(e);
+				Adjust.trackEvent(new AdjustEvent(eventToken));
 			}
 		}
 

@@ -38,18 +38,18 @@ namespace ThirdParty.Analytics.Facebook
 
         public void LogContentViewedEvent(string content,string description){
 
-            var tutParams = new Dictionary<string, object>() { { AppEventParameterName.ContentType, content },{ AppEventParameterName.Description,description} };
+            var parameters = new Dictionary<string, object>() { { AppEventParameterName.ContentType, content },{ AppEventParameterName.Description,description} };
 
             // Each view adds 1 to the event's summed value.
-            FB.LogAppEvent(AppEventName.ViewedContent, 1, tutParams);
+            FB.LogAppEvent(AppEventName.ViewedContent, 1, parameters);
         }
 
-	    public void LogPurchaeEvent(float price, string currency,string productID){
+	    public void LogPurchaseEvent(float price, string currency,string productID){
 			
             // The product id goes in a custom parameter named packagename.
-            var tutParams = new Dictionary<string, object>() { { "packagename", productID } };
+            var parameters = new Dictionary<string, object>() { { "packagename", productID } };
 
-            FB.LogPurchase(price, currency, tutParams);
+            FB.LogPurchase(price, currency, parameters);
         }
 
 
