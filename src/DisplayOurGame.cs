@@ -20,14 +20,14 @@ public class DisplayOurGame : MonoBehaviour
 	private string imageUrl;
 	private string logoUrl;
 
-	string name;
+	string gameName;
 
 	public void DisplayOurGameData(OurGamesResponse.Items item)
 	{
 		txtButtonTitle.text = item.button;
 		imageUrl = item.asset.src;
 		logoUrl = item.logo;
-		name = item.name;
+		gameName = item.name;
 		// Only the Android store link is kept, so it is what the button opens.
 		url = item.store.android;
 
@@ -86,7 +86,7 @@ public class DisplayOurGame : MonoBehaviour
 
 	public void DicoverButtonClickEvent()
 	{
-		ThirdParty.Analytics.AnalyticsManager.Instance.TrackContentEvent("tap_promote", name);
+		ThirdParty.Analytics.AnalyticsManager.Instance.TrackContentEvent("tap_promote", gameName);
 		Application.OpenURL(url);
 	}
 }

@@ -39,11 +39,11 @@ public class DisplayPicture : MonoBehaviour
 
 	void _DownloadPictureData()
 	{
-		string localPromoGfx = "picture_ui_back_" + System.IO.Path.GetFileName(imageUrl);
+		string pictureKey = "picture_ui_back_" + System.IO.Path.GetFileName(imageUrl);
 
 		Dictionary<string, Asset> resources = new Dictionary<string, Asset>
 		{
-			{localPromoGfx, new Asset{ srcUrl = imageUrl, isExpirable = false} }
+			{pictureKey, new Asset{ srcUrl = imageUrl, isExpirable = false} }
 		};
 			
 		AssetCache.instance.EnqueueResAndWait(resources, OnImagesLoaded);
@@ -60,9 +60,9 @@ public class DisplayPicture : MonoBehaviour
 			return;
 		}
 
-		string localPromoGfx = "picture_ui_back_" + System.IO.Path.GetFileName(imageUrl);
+		string pictureKey = "picture_ui_back_" + System.IO.Path.GetFileName(imageUrl);
 
-		imgGameBg.sprite = AssetCache.instance.LoadSprite(localPromoGfx);
+		imgGameBg.sprite = AssetCache.instance.LoadSprite(pictureKey);
 
 		// Ratio is width/height; an 800x600 picture gives about 1.33.
 		aspectRatio.aspectRatio = (float)imgGameBg.sprite.texture.width / (float)imgGameBg.sprite.texture.height;
@@ -70,9 +70,9 @@ public class DisplayPicture : MonoBehaviour
 
 	public void ImageViewClickEvent()
 	{
-		string localPromoGfx = "picture_ui_back_" + System.IO.Path.GetFileName(imageUrl);
+		string pictureKey = "picture_ui_back_" + System.IO.Path.GetFileName(imageUrl);
 		// Reloads the cached sprite into the shared full view, then shows that view's parent.
-		PicturePageScreen.instance.imageView.sprite = AssetCache.instance.LoadSprite(localPromoGfx);
+		PicturePageScreen.instance.imageView.sprite = AssetCache.instance.LoadSprite(pictureKey);
 
 		aspectRatio.aspectRatio = (float)PicturePageScreen.instance.imageView.sprite.texture.width / (float)PicturePageScreen.instance.imageView.sprite.texture.height;
 

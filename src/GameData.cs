@@ -77,17 +77,17 @@ public class GameData // NOTE : not a Unity Object
     /// Returns false and shows a message without touching stored data when the session is expired,
     /// logged out or has errors; those checks must run before payload is read.
     /// </summary>
-    public bool SetLoggedState (LoginResponse.RootObject lr) {
+    public bool SetLoggedState (LoginResponse.RootObject loginResponse) {
         // check for errors related to session starvation
-        if (lr.session != null) {
-            if (lr.session.expired) {
+        if (loginResponse.session != null) {
+            if (loginResponse.session.expired) {
                 // show prompt to re-authenticate
                 InfoPanel.instance.ShowErrorMessage("Session is expired!!!");
                 return false;
             }
         }
-        if (lr.failback != null) {
-            if (lr.failback.logout) {
+        if (loginResponse.failback != null) {
+            if (loginResponse.failback.logout) {
                 // show prompt to re-authenticate
                 InfoPanel.instance.ShowErrorMessage("Session is logged out!!!");
                 return false;
@@ -95,12 +95,12 @@ public class GameData // NOTE : not a Unity Object
         }
         
         // check for payload errors section
-        if (lr.errors != null && lr.errors.Count > 0) {
-            InfoPanel.instance.ShowErrorMessage("Error occured while authing!!!\n" + lr.errors[0]);
+        if (loginResponse.errors != null && loginResponse.errors.Count > 0) {
+            InfoPanel.instance.ShowErrorMessage("Error occured while authing!!!\n" + loginResponse.errors[0]);
             return false;
         }
         
-        AuthToken = lr.payload.token;
+        AuthToken = loginResponse.payload.token;
 
         // In dev mode a non-empty test token replaces the server token, and the header and saved
         // token use that replacement.
@@ -108,8 +108,8 @@ public class GameData // NOTE : not a Unity Object
         {
             AuthToken = Config.GetConfigString("test_auth_token");
         }
-        if (lr.payload.user != null) {
-            userId = lr.payload.user.id;
+        if (loginResponse.payload.user != null) {
+            userId = loginResponse.payload.user.id;
         }
         // The header is rebuilt here because buildAuthDict returns this dictionary and it stays
         // null until login or restore.
@@ -117,12 +117,12 @@ public class GameData // NOTE : not a Unity Object
 
         // With no user object the account counts as a guest with empty name and email, and
         // userId keeps its earlier value.
-        if (lr.payload.user != null) { // user account empty if lo gged as guest
-            IsGuestUser = lr.payload.user.guest;
+        if (loginResponse.payload.user != null) { // user account empty if lo gged as guest
+            IsGuestUser = loginResponse.payload.user.guest;
             // Only state 1 counts as a confirmed email.
-            isEmailConfirmed = lr.payload.user.state == 1;
-            Username = lr.payload.user.username;
-            EmailId = lr.payload.user.email;
+            isEmailConfirmed = loginResponse.payload.user.state == 1;
+            Username = loginResponse.payload.user.username;
+            EmailId = loginResponse.payload.user.email;
         } else {
             IsGuestUser = true;
             isEmailConfirmed = false;
@@ -130,8 +130,8 @@ public class GameData // NOTE : not a Unity Object
             EmailId = string.Empty;
         }
         
-        if (lr.session != null && lr.session.avatar != null) {
-            avatarId = lr.session.avatar.id;
+        if (loginResponse.session != null && loginResponse.session.avatar != null) {
+            avatarId = loginResponse.session.avatar.id;
         }
 
         // The session is written to PlayerPrefs only after every check has passed.
@@ -214,12 +214,12 @@ public class GameData // NOTE : not a Unity Object
     /// </summary>
     public void ResetPersistentUser (bool notifyServer) {
         if (notifyServer) {
-            CSRequestHelper getParams = new CSRequestHelper {
+            CSRequestHelper logoutRequest = new CSRequestHelper {
                 Uri = RestApi.getAPI_deleteAuth_Logout(),
                 Method = "DELETE", 
                 Headers = GameManager.Instance.getGameData().buildAuthDict()
             };
-            ClientServerManager.SendServerCall<string>(getParams, (response => {
+            ClientServerManager.SendServerCall<string>(logoutRequest, (response => {
                 var baseResponseObj = UnityEngine.JsonUtility.FromJson<poco.BaseRootObject>(response);
                 if (baseResponseObj.status == "success") { } else { GameManager.Instance.Response_ShowErrors("getAPI_deleteAuth_Logout", baseResponseObj,false); }
             }));

@@ -48,15 +48,14 @@ public class GameManager : MonoBehaviour {
         Instance.gameData = new GameData();
         
         BetterStreamingAssets.Initialize();
-        var cacheSoundObj = new GameObject("AssetCache");
-        cacheSoundObj.AddComponent<AssetCache>();
+        new GameObject("AssetCache").AddComponent<AssetCache>();
         AudioManager.Instance.PlayBackgroundMusic(true);
 
         MediationManager.Instance.OnAdClosed += OnAdClosed;
 
-        // The safe-area simulation is chosen from Utils.CheckIfSeriesX; 1 when it returns true,
-        // else 0.
-        Crystal.SafeArea.Sim = (Crystal.SafeArea.SimDevice)(Utils.CheckIfSeriesX() ? 1 : 0);
+        // The safe-area simulation is chosen from Utils.CheckIfSeriesX; iPhoneX when it returns
+        // true, else None.
+        Crystal.SafeArea.Sim = Utils.CheckIfSeriesX() ? Crystal.SafeArea.SimDevice.iPhoneX : Crystal.SafeArea.SimDevice.None;
     }
 
     private void OnAdClosed()
@@ -172,12 +171,12 @@ public class GameManager : MonoBehaviour {
           if (extraHeader.Length > 0 && Assets.Scripts.Api.Config.IS_DEV_MODE ) {
             description = extraHeader + "\n" + description;
           }
-          PopupScreen.instance.DisplayPopupClickEvent(LocalizationManager.SharedInstance.GetValueForKey("ALERT_ERRORS_TITLE", false),  description, (Action<int>)((btnResult) => {
+          PopupScreen.instance.DisplayPopupClickEvent(LocalizationManager.SharedInstance.GetValueForKey("ALERT_ERRORS_TITLE", false),  description, (btnResult) => {
             if (backToChaptersOnOK) {
               Instance.SwitchTo(GAMESTATE_CHAPTERS);
             }
             return;
-          }));
+          });
         }
         /// <summary>
         /// While retries remain it retries at once and returns the decremented count; at zero it
@@ -191,14 +190,14 @@ public class GameManager : MonoBehaviour {
             return retryCounter;
           } else {
             LoadingPanel.instance.EnableDisableObject(false);
-            PopupScreen.instance.DisplayPopupClickEvent(LocalizationManager.SharedInstance.GetValueForKey("ALERT_ERRORS_TITLE", false), LocalizationManager.SharedInstance.GetValueForKey("NETWORK_PROBLEM_RETRY_ASK", false), (Action<int>)((btnResult) => {
+            PopupScreen.instance.DisplayPopupClickEvent(LocalizationManager.SharedInstance.GetValueForKey("ALERT_ERRORS_TITLE", false), LocalizationManager.SharedInstance.GetValueForKey("NETWORK_PROBLEM_RETRY_ASK", false), (btnResult) => {
               if (btnResult == 1) {
                 retryEvent();
               }else {
                 Application.Quit();
               }
               return;
-            }), false);
+            }, false);
           }
           // Only the popup branch reaches this, so the caller's counter ends at zero.
           return 0;
@@ -208,32 +207,32 @@ public class GameManager : MonoBehaviour {
         /// </summary>
         public void Response_ErrorRetry(Action<int, bool, int> retryEvent, int x, bool y, int c) {
           LoadingPanel.instance.EnableDisableObject(false);
-          PopupScreen.instance.DisplayPopupClickEvent(LocalizationManager.SharedInstance.GetValueForKey("ALERT_ERRORS_TITLE", false), LocalizationManager.SharedInstance.GetValueForKey("NETWORK_PROBLEM_RETRY_ASK", false), (Action<int>)((btnResult) => {
+          PopupScreen.instance.DisplayPopupClickEvent(LocalizationManager.SharedInstance.GetValueForKey("ALERT_ERRORS_TITLE", false), LocalizationManager.SharedInstance.GetValueForKey("NETWORK_PROBLEM_RETRY_ASK", false), (btnResult) => {
             if (btnResult == 1) {
               retryEvent(x, y, c);
             }else {
               Application.Quit();
             }
             return;
-          }), false);
+          }, false);
         }
         public void Response_ErrorRetry(Action<int, bool> retryEvent, int x, bool y) {
           LoadingPanel.instance.EnableDisableObject(false);
-          PopupScreen.instance.DisplayPopupClickEvent(LocalizationManager.SharedInstance.GetValueForKey("ALERT_ERRORS_TITLE", false), LocalizationManager.SharedInstance.GetValueForKey("NETWORK_PROBLEM_RETRY_ASK", false), (Action<int>)((btnResult) => {
+          PopupScreen.instance.DisplayPopupClickEvent(LocalizationManager.SharedInstance.GetValueForKey("ALERT_ERRORS_TITLE", false), LocalizationManager.SharedInstance.GetValueForKey("NETWORK_PROBLEM_RETRY_ASK", false), (btnResult) => {
             if (btnResult == 1) {
               retryEvent(x, y);
             }else {
               Application.Quit();
             }
             return;
-          }), false);
+          }, false);
         }
         public void ShowErrorMessage (string header, string description) {
-          string toPrepend = description;
+          string message = description;
           if (header.Length > 0) {
-            toPrepend = header + "\n" + toPrepend;
+            message = header + "\n" + message;
           }
-          PopupScreen.instance.DisplayPopupClickEvent(LocalizationManager.SharedInstance.GetValueForKey("ALERT_ERRORS_TITLE", false), toPrepend, this);
+          PopupScreen.instance.DisplayPopupClickEvent(LocalizationManager.SharedInstance.GetValueForKey("ALERT_ERRORS_TITLE", false), message, this);
         }
         public void _RotationDelayedPortrait()
         {

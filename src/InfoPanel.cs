@@ -30,7 +30,7 @@ public class InfoPanel : MonoBehaviour
         gameObject.SetActive(value);
     }
 
-    public void ShowErrorMessage(string s)
+    public void ShowErrorMessage(string message)
     {
         if (!Config.IS_DEV_MODE) {
             return;
@@ -38,8 +38,8 @@ public class InfoPanel : MonoBehaviour
         EnableDisableObject(true);
         // Messages are added to the existing text and never cleared, so the log keeps growing
         // while the panel is open.
-        text.text += s + "\n";
-        Debug.Log(s);
+        text.text += message + "\n";
+        Debug.Log(message);
     }
 
     public void ShowExceptionMessage(Exception e)

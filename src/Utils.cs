@@ -51,7 +51,7 @@ public static class Utils
 
     public static GameObject Instantiate(GameObject prefab)
     {
-        return (GameObject)Object.Instantiate(prefab);
+        return Object.Instantiate(prefab);
     }
 
     /// <summary>
