@@ -24,11 +24,11 @@ namespace Assets.Scripts.DressUp
 
         List<Button> buttonList = new List<Button>();
         
-        public void OnAvatarColorClicked(int img)
+        public void OnAvatarColorClicked(int skinIndex)
         {
             dummy.gameObject.SetActive(true);
-            // img must be a valid index into dummySkin.
-            dummy.sprite = dummySkin[img];
+            // skinIndex must be a valid index into dummySkin.
+            dummy.sprite = dummySkin[skinIndex];
             _UIManager.startScreen.gameObject.SetActive(false);
         }
 
@@ -38,11 +38,10 @@ namespace Assets.Scripts.DressUp
             dummy.gameObject.SetActive(false);
         }
 
-        public void DressUp(int num)
+        public void DressUp(int spriteIndex)
         {
-            SetSprite(num);
-            GameObject btn = EventSystem.current.currentSelectedGameObject;
-            Button myButton = btn.GetComponent<Button>();
+            SetSprite(spriteIndex);
+            Button myButton = EventSystem.current.currentSelectedGameObject.GetComponent<Button>();
             myButton.interactable = false;
             buttonList.Add(myButton);
             if (buttonList.Count == 2)
@@ -54,24 +53,24 @@ namespace Assets.Scripts.DressUp
             }
         }
 
-        void SetSprite(int num)
+        void SetSprite(int spriteIndex)
         {
             // The button's GameObject name chooses the slot by prefix. A name matching none of the
             // checks changes no sprite, but DressUp still locks the button.
-            string comparation = EventSystem.current.currentSelectedGameObject.name;
-            if (comparation.StartsWith("Hair"))
+            string buttonName = EventSystem.current.currentSelectedGameObject.name;
+            if (buttonName.StartsWith("Hair"))
             {
-                modelHair.sprite = spriteHair[num];
+                modelHair.sprite = spriteHair[spriteIndex];
             }
-            else if (comparation.StartsWith("Shorts"))
+            else if (buttonName.StartsWith("Shorts"))
             {
-                modelDown.sprite = spriteShorts[num];
+                modelDown.sprite = spriteShorts[spriteIndex];
             }
-            else if (comparation.StartsWith("Shirt"))
+            else if (buttonName.StartsWith("Shirt"))
             {
-                modelTop.sprite = spriteShirts[num];
+                modelTop.sprite = spriteShirts[spriteIndex];
             }
-            else if (comparation.StartsWith("Jacket"))
+            else if (buttonName.StartsWith("Jacket"))
             {
                 // Random.Range with int arguments excludes the upper bound, so every index from 0
                 // to Length - 1 can be picked. An empty array gives 0 and then an out-of-range

@@ -188,8 +188,8 @@ namespace Assets.Scripts.DressUp {
 				// item_category_id reads here and below assume every worn id is a shop item.
 				Assets.Scripts.poco.DressUpItemsAllShop.Item item = FindItemForId(currentBodies[i]);
 				for (int j = i + 1; j < currentBodies.Count();) {
-					Assets.Scripts.poco.DressUpItemsAllShop.Item item2 = FindItemForId(currentBodies[j]);
-					if (item.item_category_id == item2.item_category_id) {
+					Assets.Scripts.poco.DressUpItemsAllShop.Item otherItem = FindItemForId(currentBodies[j]);
+					if (item.item_category_id == otherItem.item_category_id) {
 						currentBodies.RemoveAt(j);
 					} else {
 						j++;
@@ -197,8 +197,8 @@ namespace Assets.Scripts.DressUp {
 				}
 
 				for (int j = 0; j < currentClothes.Count();) {
-					Assets.Scripts.poco.DressUpItemsAllShop.Item item2 = FindItemForId(currentClothes[j]);
-					if (item.item_category_id == item2.item_category_id) {
+					Assets.Scripts.poco.DressUpItemsAllShop.Item otherItem = FindItemForId(currentClothes[j]);
+					if (item.item_category_id == otherItem.item_category_id) {
 						currentClothes.RemoveAt(j);
 					} else {
 						j++;
@@ -209,8 +209,8 @@ namespace Assets.Scripts.DressUp {
 			for (int i = 0; i < currentClothes.Count(); i++) {
 				Assets.Scripts.poco.DressUpItemsAllShop.Item item = FindItemForId(currentClothes[i]);
 				for (int j = i + 1; j < currentClothes.Count();) {
-					Assets.Scripts.poco.DressUpItemsAllShop.Item item2 = FindItemForId(currentClothes[j]);
-					if (item.item_category_id == item2.item_category_id) {
+					Assets.Scripts.poco.DressUpItemsAllShop.Item otherItem = FindItemForId(currentClothes[j]);
+					if (item.item_category_id == otherItem.item_category_id) {
 						currentClothes.RemoveAt(j);
 					} else {
 						j++;
@@ -218,8 +218,8 @@ namespace Assets.Scripts.DressUp {
 				}
 
 				for (int j = 0; j < currentBodies.Count();) {
-					Assets.Scripts.poco.DressUpItemsAllShop.Item item2 = FindItemForId(currentBodies[j]);
-					if (item.item_category_id == item2.item_category_id) {
+					Assets.Scripts.poco.DressUpItemsAllShop.Item otherItem = FindItemForId(currentBodies[j]);
+					if (item.item_category_id == otherItem.item_category_id) {
 						currentBodies.RemoveAt(j);
 					} else {
 						j++;
@@ -246,10 +246,10 @@ namespace Assets.Scripts.DressUp {
 			if (isBody == true) {
 				for (int i = 0; i < currentBodies.Count(); i ++) {
 
-					Assets.Scripts.poco.DressUpItemsAllShop.Item item2 = FindItemForId(currentBodies[i]);
+					Assets.Scripts.poco.DressUpItemsAllShop.Item wornItem = FindItemForId(currentBodies[i]);
 
-					string catKey2 = FindCategoryKeyForId(item2.item_category_id);
-					if (catKey2.Equals(catKey)) {
+					string wornCatKey = FindCategoryKeyForId(wornItem.item_category_id);
+					if (wornCatKey.Equals(catKey)) {
 						currentBodies[i] = id;
 						return;
 					}
@@ -258,9 +258,9 @@ namespace Assets.Scripts.DressUp {
 			} else {
 				for (int i = 0; i < currentClothes.Count(); i++) {
 
-					Assets.Scripts.poco.DressUpItemsAllShop.Item item2 = FindItemForId(currentClothes[i]);
-					string catKey2 = FindCategoryKeyForId(item2.item_category_id);
-					if (catKey2.Equals(catKey)) {
+					Assets.Scripts.poco.DressUpItemsAllShop.Item wornItem = FindItemForId(currentClothes[i]);
+					string wornCatKey = FindCategoryKeyForId(wornItem.item_category_id);
+					if (wornCatKey.Equals(catKey)) {
 						currentClothes[i] = id;
 						return;
 					}
@@ -618,14 +618,14 @@ namespace Assets.Scripts.DressUp {
 				int i = 0;
 				for (i = 0; i < categoriesAll.payload.bodies.Count;) {
 
-					bool Found = false;
+					bool hasItems = false;
 					for (int j = 0; j < itemsAllShop.payload.items.Count; j++) {
 						if (itemsAllShop.payload.items[j].item_category_id == categoriesAll.payload.bodies[i].id) {
-							Found = true;
+							hasItems = true;
 						}
 					}
 
-					if (Found) {
+					if (hasItems) {
 						i++;
 					} else {
 						categoriesAll.payload.bodies.RemoveAt(i);
@@ -634,14 +634,14 @@ namespace Assets.Scripts.DressUp {
 
 				for (i = 0; i < categoriesAll.payload.clothes.Count;) {
 
-					bool Found = false;
+					bool hasItems = false;
 					for (int j = 0; j < itemsAllShop.payload.items.Count; j++) {
 						if (itemsAllShop.payload.items[j].item_category_id == categoriesAll.payload.clothes[i].id) {
-							Found = true;
+							hasItems = true;
 						}
 					}
 
-					if (Found) {
+					if (hasItems) {
 						i++;
 					} else {
 						categoriesAll.payload.clothes.RemoveAt(i);
@@ -676,8 +676,7 @@ namespace Assets.Scripts.DressUp {
 				{
 					if (success) {
 						img.enabled = true;
-						var sprite = AssetCache.instance.LoadSprite(item.media.image);
-						img.sprite = sprite;
+						img.sprite = AssetCache.instance.LoadSprite(item.media.image);
 					}
 				}, false, "image_" + Path.GetFileName(item.media.image));
 			}
@@ -769,12 +768,11 @@ namespace Assets.Scripts.DressUp {
 				var btnSpawn = Spawner.Spawn("ButtonItemCategory");
 				var btn = btnSpawn.GetComponent<Button>();
 				// A copy is made per iteration so each lambda captures its own index.
-				int ix = i;
+				int bodyIndex = i;
 				btn.onClick.RemoveAllListeners();
-				btn.onClick.AddListener(() => OnCategoryBodyClick(ix));
+				btn.onClick.AddListener(() => OnCategoryBodyClick(bodyIndex));
 
-				var image = btnSpawn.GetComponent<Image>();
-				image.sprite = AssetCache.instance.LoadSprite(categoriesAll.payload.bodies[i].icon);
+				btnSpawn.GetComponent<Image>().sprite = AssetCache.instance.LoadSprite(categoriesAll.payload.bodies[i].icon);
 
 				btnSpawn.transform.SetSiblingIndex(i + 1);
 				btnSpawn.transform.SetParent(panelItemTypeScrollRect.transform);
@@ -787,12 +785,11 @@ namespace Assets.Scripts.DressUp {
 			for (int j = 0; j < categoriesAll.payload.clothes.Count; j++) {
 				var btnSpawn = Spawner.Spawn("ButtonItemCategory");
 				var btn = btnSpawn.GetComponent<Button>();
-				int ix = j;
+				int clothIndex = j;
 				btn.onClick.RemoveAllListeners();
-				btn.onClick.AddListener(() => OnCategoryClothClick(ix));
+				btn.onClick.AddListener(() => OnCategoryClothClick(clothIndex));
 
-				var image = btnSpawn.GetComponent<Image>();
-				image.sprite = AssetCache.instance.LoadSprite(categoriesAll.payload.clothes[j].icon);
+				btnSpawn.GetComponent<Image>().sprite = AssetCache.instance.LoadSprite(categoriesAll.payload.clothes[j].icon);
 
 				// Here i equals the body count after the loop above, so cloth j sits at B+j+1.
 				btnSpawn.transform.SetSiblingIndex(i + j + 1);
@@ -910,7 +907,7 @@ namespace Assets.Scripts.DressUp {
 			spawnItemsObjects.Clear();
 		}
 
-		private void OnOutfitItemClick(int item_id, int x)
+		private void OnOutfitItemClick(int item_id, int slotIndex)
 		{
 			if (currentClothes.Contains(item_id) || currentBodies.Contains(item_id)) {
 				AddOrRemoveItemToAvatar(0, !IsClothById(item_id), item_id);
@@ -935,13 +932,12 @@ namespace Assets.Scripts.DressUp {
 				var key = FindCategoryKeyForId(item.item_category_id);
 				// Assumes every worn item has a known category key; a null key would throw here.
 				if (!key.Equals("BODIES_BODY") && !key.Equals("BODIES_EYES")) {
-					var obj = _AddItemToView(item, i);
-					var btn = obj.GetComponent<Button>();
+					var btn = _AddItemToView(item, i).GetComponent<Button>();
 
-					int ii = item.id;
-					int x = i;
+					int itemId = item.id;
+					int slotIndex = i;
 					btn.onClick.RemoveAllListeners();
-					btn.onClick.AddListener(() => OnOutfitItemClick(ii, x));
+					btn.onClick.AddListener(() => OnOutfitItemClick(itemId, slotIndex));
 				}
 			}
 			int offset = currentBodies.Count;
@@ -950,13 +946,12 @@ namespace Assets.Scripts.DressUp {
 				Assets.Scripts.poco.DressUpItemsAllShop.Item item = FindItemForId(currentClothes[i]);
 				// Clothes are placed after all body slots, so they follow the bodies even when
 				// some bodies were skipped.
-				var obj = _AddItemToView(item, offset++);
-				var btn = obj.GetComponent<Button>();
+				var btn = _AddItemToView(item, offset++).GetComponent<Button>();
 
-				int ii = item.id;
-				int x = i + currentBodies.Count;
+				int itemId = item.id;
+				int slotIndex = i + currentBodies.Count;
 				btn.onClick.RemoveAllListeners();
-				btn.onClick.AddListener(() => OnOutfitItemClick(ii, x));
+				btn.onClick.AddListener(() => OnOutfitItemClick(itemId, slotIndex));
 
 			}
 
@@ -968,7 +963,7 @@ namespace Assets.Scripts.DressUp {
 
 			ClearItemObjects();
 
-			int ix = 0;
+			int viewIndex = 0;
 
 			// Button callbacks receive the index in the full shop list, not the on-screen index,
 			// so OnItemClick can index items directly.
@@ -977,12 +972,11 @@ namespace Assets.Scripts.DressUp {
 				//filter category
 
 				if (item.item_category_id == category_id) {
-					var obj = _AddItemToView(item, ix++);
-					var btn = obj.GetComponent<Button>();
+					var btn = _AddItemToView(item, viewIndex++).GetComponent<Button>();
 
-					int x = i;
+					int shopIndex = i;
 					btn.onClick.RemoveAllListeners();
-					btn.onClick.AddListener(() => OnItemClick(x));
+					btn.onClick.AddListener(() => OnItemClick(shopIndex));
 
 
 				}
@@ -990,20 +984,20 @@ namespace Assets.Scripts.DressUp {
 
 		}
 
-		private GameObject _AddItemToView(Assets.Scripts.poco.DressUpItemsAllShop.Item item, int ix)
+		private GameObject _AddItemToView(Assets.Scripts.poco.DressUpItemsAllShop.Item item, int siblingIndex)
 		{
 			var btnSpawn = Spawner.Spawn("ButtonCloth");
-			var btnSc = btnSpawn.GetComponent<ButtonCloth>();
+			var buttonCloth = btnSpawn.GetComponent<ButtonCloth>();
 
-			btnSc.SetImage(item.media.icon);
-			btnSpawn.transform.SetSiblingIndex(ix++);
+			buttonCloth.SetImage(item.media.icon);
+			btnSpawn.transform.SetSiblingIndex(siblingIndex++);
 			btnSpawn.transform.SetParent(panelClothSelectScrollRect.transform);
 			btnSpawn.transform.localScale = new Vector2(1.0f, 1.0f);
 			btnSpawn.transform.localPosition = Vector3.zero;
 
-			btnSc.Item = item;
-			btnSc.UpdateData(currentBodies.Contains(item.id) || currentClothes.Contains(item.id), itemsOwned.Contains(item.id));
-			btnSc.SetPrice(itemsOwned.Contains(item.id), item.price);
+			buttonCloth.Item = item;
+			buttonCloth.UpdateData(currentBodies.Contains(item.id) || currentClothes.Contains(item.id), itemsOwned.Contains(item.id));
+			buttonCloth.SetPrice(itemsOwned.Contains(item.id), item.price);
 
 			spawnItemsObjects.Add(btnSpawn);
 
@@ -1013,13 +1007,12 @@ namespace Assets.Scripts.DressUp {
 		private void RefreshItemsView_Prices()
 		{
 			for (int i = 0; i < spawnItemsObjects.Count; i++) {
-				var btnSpawn = spawnItemsObjects[i];
-				var btnSc = btnSpawn.GetComponent<ButtonCloth>();
+				var buttonCloth = spawnItemsObjects[i].GetComponent<ButtonCloth>();
 
-				var item = btnSc.Item;
+				var item = buttonCloth.Item;
 
-				btnSc.UpdateData(currentBodies.Contains(item.id) || currentClothes.Contains(item.id), itemsOwned.Contains(item.id));
-				btnSc.SetPrice(itemsOwned.Contains(item.id), item.price);
+				buttonCloth.UpdateData(currentBodies.Contains(item.id) || currentClothes.Contains(item.id), itemsOwned.Contains(item.id));
+				buttonCloth.SetPrice(itemsOwned.Contains(item.id), item.price);
 			}
 		}
 
@@ -1053,14 +1046,14 @@ namespace Assets.Scripts.DressUp {
 		/// once. A paid item opens the bank if total energy is too low, and otherwise asks for
 		/// confirmation.
 		/// </summary>
-		private void OnItemClick(int x)
+		private void OnItemClick(int shopIndex)
 		{
 			if (!isDataLoaded) {
 				return;
 			}
 			AudioManager.Instance.PlayButtonClickedSound();
 
-			Assets.Scripts.poco.DressUpItemsAllShop.Item item = itemsAllShop.payload.items[x];
+			Assets.Scripts.poco.DressUpItemsAllShop.Item item = itemsAllShop.payload.items[shopIndex];
 
 			if (currentBodies.Contains(item.id) || currentClothes.Contains(item.id)) {
 				return;
@@ -1095,8 +1088,8 @@ namespace Assets.Scripts.DressUp {
 							// rewarded-video option.
 							case 1:
 
-                                PopupScreen.instance.DisplayPopupClickEvent(LocalizationManager.SharedInstance.GetValueForKey("WATCH_VIDEO", false), LocalizationManager.SharedInstance.GetValueForKey("WATCH_VIDEO_DISCOUNT", false), (button) => {
-                                    switch (button) {
+                                PopupScreen.instance.DisplayPopupClickEvent(LocalizationManager.SharedInstance.GetValueForKey("WATCH_VIDEO", false), LocalizationManager.SharedInstance.GetValueForKey("WATCH_VIDEO_DISCOUNT", false), (videoResult) => {
+                                    switch (videoResult) {
 									case 0: // video not watched
 										BuyItem(item.id, !IsClothById(item.id));
 										AnalyticsManager.Instance.TrackContentEvent("buy_dressup_item_" + item.id, "[\"rewardVideo\":false]");
@@ -1106,7 +1099,7 @@ namespace Assets.Scripts.DressUp {
 										// Both handlers unsubscribe both events, so only the first
 										// event to fire buys the item.
 										MediationManager.Instance.OnRewardedVideoWatchedCompletely += HandleOnVideoWatched;
-										MediationManager.Instance.OnRewardedVideoClosed += HandleOnOnVideoClosed;
+										MediationManager.Instance.OnRewardedVideoClosed += HandleOnVideoClosed;
 
 										// Stored because the handlers run later without arguments.
 										dressupItem = item;
@@ -1116,7 +1109,7 @@ namespace Assets.Scripts.DressUp {
 										} else {
 											// No event follows a video that did not show.
 											MediationManager.Instance.OnRewardedVideoWatchedCompletely -= HandleOnVideoWatched;
-											MediationManager.Instance.OnRewardedVideoClosed -= HandleOnOnVideoClosed;
+											MediationManager.Instance.OnRewardedVideoClosed -= HandleOnVideoClosed;
 											dressupItem = null;
 										}
 										AnalyticsManager.Instance.TrackContentEvent("buy_dressup_item_" + item.id, "[\"rewardVideo\":true]");
@@ -1137,7 +1130,7 @@ namespace Assets.Scripts.DressUp {
 		void HandleOnVideoWatched()
 		{
 			MediationManager.Instance.OnRewardedVideoWatchedCompletely -= HandleOnVideoWatched;
-			MediationManager.Instance.OnRewardedVideoClosed -= HandleOnOnVideoClosed;
+			MediationManager.Instance.OnRewardedVideoClosed -= HandleOnVideoClosed;
 
 			if (dressupItem != null)
 			{
@@ -1154,10 +1147,10 @@ namespace Assets.Scripts.DressUp {
 			}
 		}
 
-		void HandleOnOnVideoClosed()
+		void HandleOnVideoClosed()
 		{
 			MediationManager.Instance.OnRewardedVideoWatchedCompletely -= HandleOnVideoWatched;
-			MediationManager.Instance.OnRewardedVideoClosed -= HandleOnOnVideoClosed;
+			MediationManager.Instance.OnRewardedVideoClosed -= HandleOnVideoClosed;
 
 			if (dressupItem != null)
 			{

@@ -19,13 +19,13 @@ public class SkinChooserUIManager : MonoBehaviour {
 
      private Animator animPanel;
     
-     private GameObject g;
+     private GameObject panel;
      bool isClickPanel;
      bool  isClickDummy;
 
      bool isMove;
 
-     Animation animat;
+     Animation panelAnimation;
 
      [SerializeField]
      private Animation animatDummy;
@@ -77,7 +77,7 @@ public class SkinChooserUIManager : MonoBehaviour {
         if (! isClickDummy)
         {
             FindAnimation();
-            animat.Play();
+            panelAnimation.Play();
         }
         
     }
@@ -85,14 +85,14 @@ public class SkinChooserUIManager : MonoBehaviour {
 
     void FindAnimator()
     {
-        g = GameObject.FindGameObjectWithTag("Panel");
-        animPanel = g.GetComponent<Animator>();
+        panel = GameObject.FindGameObjectWithTag("Panel");
+        animPanel = panel.GetComponent<Animator>();
     }
 
     void FindAnimation()
     {
-        g = GameObject.FindGameObjectWithTag("Panel");
-        animat = g.GetComponent<Animation>();
+        panel = GameObject.FindGameObjectWithTag("Panel");
+        panelAnimation = panel.GetComponent<Animation>();
 
     }
 
