@@ -356,12 +356,12 @@ public class FreeApScreen : MonoBehaviour
 				if (calendarPayload.calendar[i].completed)
 				{
 					// create gray scale prefab
-					go = (GameObject)Utils.Instantiate(calendarRewardGrayPrefab);
+					go = Utils.Instantiate(calendarRewardGrayPrefab);
 				}
 				else
 				{
 					// create normal prefab
-					go = (GameObject)Utils.Instantiate(calendarRewardNormalPrefab);
+					go = Utils.Instantiate(calendarRewardNormalPrefab);
 
 				}
 
@@ -487,7 +487,7 @@ public class FreeApScreen : MonoBehaviour
 				{
 					case 1: // YES: VIDEO AD
 						// The calendar chest reuses the daily reward handlers, so the calendar
-						// claim is sent through the daily reward endpoint by _connectRewards.
+						// claim is sent through the daily reward endpoint by _openDailyReward.
 						MediationManager.Instance.OnRewardedVideoWatchedCompletely += OnRewardedVideoForDailyRewardCompleted;
 						MediationManager.Instance.OnRewardedVideoClosed += HandleOnRewardedVideoClosedDailyReward;
 
@@ -499,7 +499,7 @@ public class FreeApScreen : MonoBehaviour
 						break;
 					
 					case 0: // NO: JUST OPEN THE BOX
-						_connectRewards(false);
+						_openDailyReward(false);
 						AnalyticsManager.Instance.TrackContentEvent("open_calendar_reward_chest", "[\"rewardVideo\":false]");
 						break;
 				}
@@ -599,7 +599,7 @@ public class FreeApScreen : MonoBehaviour
 						 AnalyticsManager.Instance.TrackContentEvent("open_daily_reward_chest", "[\"rewardVideo\":true]");
 						 break;
 					 case 0: // NO: JUST OPEN THE BOX
-						 _connectRewards(false);
+						 _openDailyReward(false);
 						 AnalyticsManager.Instance.TrackContentEvent("open_daily_reward_chest",  "[\"rewardVideo\":false]");
 						 break;
 				 }
@@ -614,7 +614,7 @@ public class FreeApScreen : MonoBehaviour
 		MediationManager.Instance.OnRewardedVideoClosed -= HandleOnRewardedVideoClosedDailyReward;
 		// The server is told the video was watched, which the reward endpoint receives as its
 		// second argument.
-		_connectRewards(true);
+		_openDailyReward(true);
 
 		AnalyticsManager.Instance.TrackContentEvent("rewardVideo_completed", "At Open Calendar Chest");
 	}
@@ -630,7 +630,7 @@ public class FreeApScreen : MonoBehaviour
 		PopupScreen.instance.DisplayPopupClickEvent(LocalizationManager.SharedInstance.GetValueForKey("NO_VIDEO_ADS_TITLE", false), LocalizationManager.SharedInstance.GetValueForKey("NO_VIDEO_ADS_BODY", false), this);
 	}
 
-	private void _connectRewards(bool isVideoWatched)
+	private void _openDailyReward(bool isVideoWatched)
 	{
 		var csRequestHelper = new CSRequestHelper
 		{
@@ -793,8 +793,7 @@ public class FreeApScreen : MonoBehaviour
 
 	private void UpdateNativeAdColors()
 	{
-		var c = nativeAdGO.GetComponentsInChildren<CustomizeUI>();
-		foreach (var uiToCustomize in c)
+		foreach (var uiToCustomize in nativeAdGO.GetComponentsInChildren<CustomizeUI>())
 		{
 			uiToCustomize.UpdateColors();
 		}
@@ -882,7 +881,7 @@ public class FreeApScreen : MonoBehaviour
 	{
 		chestParticle.SetActive(true);
 
-		// A null item list marks the calendar or daily chest path from _connectRewards; the random
+		// A null item list marks the calendar or daily chest path from _openDailyReward; the random
 		// chest path always passes the server item list, so the two can be told apart here.
 		if (itemList == null) // calendar chest
 		{

@@ -30,7 +30,7 @@ public class InAppPurchaseScreen : MonoBehaviour {
     bool triggerScreenChange;
     [SerializeField]
     RectTransform scrollContainer;
-    Rect res;
+    Rect lastRect;
 
     public AspectRatioFitter bgRatio;
     public Image bg;
@@ -53,7 +53,7 @@ public class InAppPurchaseScreen : MonoBehaviour {
         ActionEvents.OnLoadGameData += OnLoadGameData;
         ActionEvents.OnLogoutPlayer += OnLogoutPlayer;
         EnableDisableObject(false);
-        res = rectTransform.rect;
+        lastRect = rectTransform.rect;
     }
 
     public void EnableDisableObject(bool value)
@@ -437,9 +437,9 @@ public class InAppPurchaseScreen : MonoBehaviour {
             CloseClickEvent();
         }
         // The sizes are recalculated only when the rect has changed since the last frame.
-        if (!res.Equals(rectTransform.rect))
+        if (!lastRect.Equals(rectTransform.rect))
         {
-            res = rectTransform.rect;
+            lastRect = rectTransform.rect;
             OnScreenSizeChange();
         }
     }
