@@ -19,8 +19,8 @@ using UnityEngine;
     public int blurIterations = 2;
 
     public Texture2D GenerateBlurredTexture (Texture2D texRef) {
-        Material blurShader = new Material(Shader.Find("Hidden/FastBlur"));
-        blurShader.hideFlags = HideFlags.DontSave;
+        Material blurMaterial = new Material(Shader.Find("Hidden/FastBlur"));
+        blurMaterial.hideFlags = HideFlags.DontSave;
         
         RenderTexture rtRef = new RenderTexture(texRef.width, texRef.height, 0);
         RenderTexture.active = rtRef;
@@ -30,7 +30,7 @@ using UnityEngine;
         float widthMod = 1.0f / (1.0f * (1 << downsample));
         // Sgx passes sit two indices above the standard ones.
         int pass = (this.blurType == BlurType.StandardGauss) ? 0 : 2;
-        blurShader.SetVector("_Parameter", new Vector4(blurSize * widthMod, -blurSize * widthMod, 0.0f, 0.0f));
+        blurMaterial.SetVector("_Parameter", new Vector4(blurSize * widthMod, -blurSize * widthMod, 0.0f, 0.0f));
         
         rtRef.filterMode = FilterMode.Bilinear;
         
@@ -42,18 +42,18 @@ using UnityEngine;
         rt.filterMode = FilterMode.Bilinear;
         
         // Pass 0 copies the source into the smaller texture.
-        Graphics.Blit(rtRef, rt, blurShader, 0);
+        Graphics.Blit(rtRef, rt, blurMaterial, 0);
 
         // Each iteration widens the offset by one texel, so with blurSize 3 and downsample 1 the
         // offsets go 1.5, then 2.5.
         for (int i = 0; i < blurIterations; i++) {
             float iterationOffs = (i * 1.0f);
-            blurShader.SetVector("_Parameter", new Vector4(blurSize * widthMod + iterationOffs, -blurSize * widthMod - iterationOffs, 0.0f, 0.0f));                                   
+            blurMaterial.SetVector("_Parameter", new Vector4(blurSize * widthMod + iterationOffs, -blurSize * widthMod - iterationOffs, 0.0f, 0.0f));                                   
 
             // vertical blur
 			RenderTexture rt2 = RenderTexture.GetTemporary(rtW, rtH, 0, rtRef.format);
 			rt2.filterMode = FilterMode.Bilinear;
-			Graphics.Blit(rt, rt2, blurShader, 1 + pass);
+			Graphics.Blit(rt, rt2, blurMaterial, 1 + pass);
 			// Each temporary is released once replaced, so only the final one stays held.
 			RenderTexture.ReleaseTemporary(rt);
 			rt = rt2;
@@ -61,7 +61,7 @@ using UnityEngine;
 			// horizontal blur
 			rt2 = RenderTexture.GetTemporary(rtW, rtH, 0, rtRef.format);
 			rt2.filterMode = FilterMode.Bilinear;
-			Graphics.Blit(rt, rt2, blurShader, 2 + pass);
+			Graphics.Blit(rt, rt2, blurMaterial, 2 + pass);
 			RenderTexture.ReleaseTemporary(rt);
 			rt = rt2;
 		}
@@ -74,7 +74,7 @@ using UnityEngine;
         RenderTexture.active = null;
         RenderTexture.ReleaseTemporary(rt);
         Destroy (rtRef);
-        Destroy (blurShader);
+        Destroy (blurMaterial);
         return blurredTex;
     }
 }

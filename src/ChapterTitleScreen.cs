@@ -61,9 +61,9 @@ public class ChapterTitleScreen : MonoBehaviour
 
 	string sTitle;
 	/// <summary>
-	/// value is the chapter id, value2 the slug put into the title, value3 the intro text.
+	/// The slug is put into the title; intro is the intro text.
 	/// </summary>
-	public void CustomInit(int value, string value2, string value3)
+	public void CustomInit(int chapterId, string slug, string intro)
 	{
 		// Base positions are captured only once, before any tween moves them, so later calls reset
 		// to the layout positions and not to wherever an earlier tween left them.
@@ -79,9 +79,7 @@ public class ChapterTitleScreen : MonoBehaviour
 		imgCoverClosing2.enabled = false;
 		imgCoverTransparent.color = Config.CHAPTER_TITLE_OVERLAY_COLOR;
 		startTick = Time.fixedTime;
-		currentChapterId = value;
-		string slug = value2;
-		string intro = value3;
+		currentChapterId = chapterId;
 		// set up one signal tag 
 
 		OneSignalManager.SharedInstance.AddTag("current_chapter_id", currentChapterId.ToString());
@@ -105,8 +103,6 @@ public class ChapterTitleScreen : MonoBehaviour
 		imgCoverTransparent.transform.localPosition = new Vector3(baseCoverPosition.x, -1600f, baseCoverPosition.z);
 		textFrame.transform.localPosition = baseTextFramePosition;
 		textFrameShadows.transform.localPosition = baseTextFrameShadowsPosition;
-
-		RectTransform rect = this.GetComponent<RectTransform>();
 
 
 		// Anchors are reset first because the relative tweens below add to whatever they hold, and

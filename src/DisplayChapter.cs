@@ -186,8 +186,9 @@ public class DisplayChapter : MonoBehaviour
 
 	void StartChapter()
 	{
-		// Screen 10 is entered with this tile's id, slug and title; music starts after the switch.
-		GameManager.Instance.SwitchTo(10, chapterDetail.id, chapterDetail.slug, chapterDetail.title);
+		// The chapter title screen is entered with this tile's id, slug and title; music starts after
+		// the switch.
+		GameManager.Instance.SwitchTo(GameManager.GAMESTATE_CHAPTER_TITLE, chapterDetail.id, chapterDetail.slug, chapterDetail.title);
 		AudioManager.Instance.PlayGamePlayMusic(true);
 	}
 }

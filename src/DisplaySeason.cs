@@ -9,7 +9,7 @@ public class DisplaySeason : MonoBehaviour
 {
 	//Member Variables
 	public List<ChaptersGroupResponse.Chapter> chapters;
-	List<GameObject> chaptersList = new List<GameObject>();	// pool of created ChaptersGroup for re-usability
+	List<GameObject> chaptersList = new List<GameObject>();	// chapter tiles spawned for this season
 
 	// objects to display on the Ui
 	public Text txtGroupName;
@@ -24,16 +24,16 @@ public class DisplaySeason : MonoBehaviour
 
 		txtGroupName.text =  groupName;
 
-		// finalElements stays zero unless the current chapter is in this season, and is then the
+		// chapterCount stays zero unless the current chapter is in this season, and is then the
 		// chapter count.
-		int currentChapterIndex = -1; int finalElements = 0;
+		int currentChapterIndex = -1; int chapterCount = 0;
 		hasCurrentChapter = false;
 		for (int i=0; i<chapters.Count; i++)
 		{
 			GameObject chapterObject = Spawner.Spawn ("Chapter");
-			DisplayChapter chapterData = chapterObject.GetComponent<DisplayChapter> ();
+			DisplayChapter chapterTile = chapterObject.GetComponent<DisplayChapter> ();
 			// Tiles get the number i + 1 and the default background sprite.
-			chapterData.DisplayChapterData(i + 1, Resources.Load<Sprite>("Default/chapter-background"), this.chapters[i]);
+			chapterTile.DisplayChapterData(i + 1, Resources.Load<Sprite>("Default/chapter-background"), this.chapters[i]);
 
 			chapterObject.transform.SetParent (chapterObjectParent);
 			// Scale and position are reset after reparenting so pooled tiles are not left with old
@@ -47,7 +47,7 @@ public class DisplaySeason : MonoBehaviour
 			if (ChapterScreen.instance.currentChapterData.id == chapters [i].id) 
 			{
 				currentChapterIndex = i;
-				finalElements = chapters.Count;
+				chapterCount = chapters.Count;
 				hasCurrentChapter = true;
 			}
 		}
@@ -62,7 +62,7 @@ public class DisplaySeason : MonoBehaviour
 		{
 			// Index over count: the third of eight chapters (index 2) gives 0.25 of the horizontal
 			// scroll.
-			float pos = (float)currentChapterIndex / (float)finalElements;
+			float pos = (float)currentChapterIndex / (float)chapterCount;
 			ScrollRectEx parentScroll = chapterObjectParent.parent.GetComponent<ScrollRectEx>();
 			pos = Mathf.Clamp01(pos);
 			parentScroll.horizontalNormalizedPosition = pos;

@@ -33,8 +33,7 @@ public class EndOfChapter : MonoBehaviour
     {
         //rewardText Initialization:
         ConfigBig.RootObject config = GameManager.Instance.getGameData().GetBigConfig();
-        string text = LocalizationManager.SharedInstance.GetValueForKey("WATCH_VIDEO_CHAPTER_END", false).Replace("{{ pa }}", config.payload.game.ux.plugins.rewards.gameplay.chapter.ToString());
-        rewardText.text = text;
+        rewardText.text = LocalizationManager.SharedInstance.GetValueForKey("WATCH_VIDEO_CHAPTER_END", false).Replace("{{ pa }}", config.payload.game.ux.plugins.rewards.gameplay.chapter.ToString());
         // The dialog appears 2 seconds after the chapter ends, not right away.
         Invoke("_EnableObj", 2f);
     }
@@ -54,7 +53,7 @@ public class EndOfChapter : MonoBehaviour
         // Both handlers are added on every Yes click and removed when the video completes or
         // closes, or does not show.
         MediationManager.Instance.OnRewardedVideoWatchedCompletely += HandleOnVideoWatched;
-        MediationManager.Instance.OnRewardedVideoClosed += HandleOnOnVideoClosed;
+        MediationManager.Instance.OnRewardedVideoClosed += HandleOnVideoClosed;
 
         // The analytics start event is sent only if the video actually begins showing. If it does
         // not, the dialog stays open.
@@ -65,7 +64,7 @@ public class EndOfChapter : MonoBehaviour
         else
         {
             MediationManager.Instance.OnRewardedVideoWatchedCompletely -= HandleOnVideoWatched;
-            MediationManager.Instance.OnRewardedVideoClosed -= HandleOnOnVideoClosed;
+            MediationManager.Instance.OnRewardedVideoClosed -= HandleOnVideoClosed;
         }
     }
 
@@ -124,17 +123,17 @@ public class EndOfChapter : MonoBehaviour
     void HandleOnVideoWatched()
     {
         MediationManager.Instance.OnRewardedVideoWatchedCompletely -= HandleOnVideoWatched;
-        MediationManager.Instance.OnRewardedVideoClosed -= HandleOnOnVideoClosed;
+        MediationManager.Instance.OnRewardedVideoClosed -= HandleOnVideoClosed;
         AwardUserForVideo();
         AnalyticsManager.Instance.TrackContentEvent("rewardVideo_completed", "At End of Chapter");
     }
     /// <summary>
     /// Closing without finishing gives no reward and moves on right away.
     /// </summary>
-    void HandleOnOnVideoClosed()
+    void HandleOnVideoClosed()
     {
         MediationManager.Instance.OnRewardedVideoWatchedCompletely -= HandleOnVideoWatched;
-        MediationManager.Instance.OnRewardedVideoClosed -= HandleOnOnVideoClosed;
+        MediationManager.Instance.OnRewardedVideoClosed -= HandleOnVideoClosed;
         LoadNextChapter();
         EnableDisable(false);
         AnalyticsManager.Instance.TrackContentEvent("rewardVideo_closed", "At End of Chapter");
@@ -152,10 +151,10 @@ public class EndOfChapter : MonoBehaviour
 
     }
 
-    public void EnableDisable(bool v)
+    public void EnableDisable(bool value)
     {
-        gameObject.SetActive(v);
-        if (v)
+        gameObject.SetActive(value);
+        if (value)
         {
             imgDlgBackground.sprite = Resources.Load<Sprite>("Default/chapter-background");
         }

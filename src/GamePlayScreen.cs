@@ -172,11 +172,11 @@ public class GamePlayScreen : MonoBehaviour
 				foreach (GameObject layer in avatarLayers)
 					Spawner.Destroy(layer);
 				avatarLayers.Clear();
-				var ids = new List<Assets.Scripts.poco.DressUpCurrentAvatar.Item>(worn.payload.bodies);
-				ids.AddRange(worn.payload.dressup);
-				foreach (var id in ids)
+				var wornItems = new List<Assets.Scripts.poco.DressUpCurrentAvatar.Item>(worn.payload.bodies);
+				wornItems.AddRange(worn.payload.dressup);
+				foreach (var wornItem in wornItems)
 				{
-					var item = shop.payload.items.Find(x => x.id == id.id);
+					var item = shop.payload.items.Find(x => x.id == wornItem.id);
 					if (item == null)
 						continue;
 					GameObject layer = Spawner.Spawn("BodyElement");

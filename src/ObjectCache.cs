@@ -24,7 +24,7 @@ public class ObjectCache
 
     GameObject CreateCopy()
     {
-        GameObject copy = (GameObject)UnityEngine.Object.Instantiate(prefab);
+        GameObject copy = UnityEngine.Object.Instantiate(prefab);
         copy.SetActive(false);
         copy.name = prefab.name;
         return copy;

@@ -17,15 +17,15 @@ public class Spawner : MonoBehaviour
 	{
 		spawner = this;
 
-		int i = 0;
+		int totalCacheSize = 0;
 		// Init all caches
 		for (int j = 0; j < caches.Length; j++) {
 			caches[j].Initialize(); // Init each cache
-			i += caches[j].cacheSize;
+			totalCacheSize += caches[j].cacheSize;
 		}
 
 		// Capacity is the total of all cache sizes, e.g. caches of 10 and 5 give 15.
-		activeCachedObjects = new Hashtable(i);
+		activeCachedObjects = new Hashtable(totalCacheSize);
 	}
 
 	public static GameObject Spawn(GameObject prefab, Vector3 position, Quaternion rotation)

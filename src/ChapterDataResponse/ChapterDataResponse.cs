@@ -264,8 +264,7 @@ namespace ChapterDataResponse {
         public string[] answers;
         
         public string serialize(){
-            string finaloutput = string.Empty;
-            return finaloutput;
+            return string.Empty;
         }
     }
     
