@@ -158,7 +158,7 @@ public class AlreadyHaveWelsanoAccount : MonoBehaviour
 
     private void _LoginUserWithFB(string accToken, string fbID, string fbEmail, string fbUsername)
     {
-        // Facebook login shows the loading panel without the logo, unlike email sign-in.
+        // Facebook login shows the loading panel without the UI blocker, unlike email sign-in.
         LoadingPanel.instance.EnableDisableObject(true, shouldUIBlock: false);
 
         var requestData = new CSRequestHelper

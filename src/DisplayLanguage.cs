@@ -7,14 +7,14 @@ public class DisplayLanguage : MonoBehaviour
 	public Toggle tgl;
 	public Image imgFlag;
 
-	public void DisplayLanguageData(string name, ToggleGroup tglGroup)
+	public void DisplayLanguageData(string localeCode, ToggleGroup tglGroup)
 	{
-		txtLangName.text = Utils.GetLanguageName(name);
+		txtLangName.text = Utils.GetLanguageName(localeCode);
 
 		tgl.group = tglGroup;
 
 		// Only the current language starts on; the toggle group keeps one selected.
-		if (name == Utils.GetLocaleCode())
+		if (localeCode == Utils.GetLocaleCode())
 		{
 			tgl.isOn = true;
 		}
@@ -26,9 +26,9 @@ public class DisplayLanguage : MonoBehaviour
 
 		// The toggle's object name holds the language code, so the chosen language can be read
 		// from it.
-		tgl.name = name;
+		tgl.name = localeCode;
 
 		// The flag sprite is read from Resources/Flags by the code itself.
-		imgFlag.sprite = Resources.Load<Sprite>("Flags/" + name);
+		imgFlag.sprite = Resources.Load<Sprite>("Flags/" + localeCode);
 	}
 }

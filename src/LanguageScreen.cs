@@ -73,8 +73,7 @@ public class LanguageScreen : MonoBehaviour
         for (int i = 0; i < LangaugeList.langaugeList.availables.Count; i++)
         {
             GameObject langObject = Spawner.Spawn("Lang1");
-            DisplayLanguage displayLang = langObject.GetComponent<DisplayLanguage>();
-            displayLang.DisplayLanguageData(LangaugeList.langaugeList.availables[i].code, tglGroup);
+            langObject.GetComponent<DisplayLanguage>().DisplayLanguageData(LangaugeList.langaugeList.availables[i].code, tglGroup);
             langObject.transform.SetParent(langParent);
             langObject.transform.localScale = new Vector2(1f, 1f);
             langObject.transform.localPosition = Vector3.zero;
@@ -95,7 +94,7 @@ public class LanguageScreen : MonoBehaviour
 
     }
 
-    void FinishChangingLanguage(bool _switch)
+    void FinishChangingLanguage(bool closeMyAccount)
     {
         
         if (tglGroup.ActiveToggles() != null)
@@ -108,10 +107,10 @@ public class LanguageScreen : MonoBehaviour
             }
 
             ActionEvents.LanguageChanged();
-            if (_switch)
+            if (closeMyAccount)
             {
-                // _switch is true only on the logged-in path, where the account screen is closed
-                // as well.
+                // closeMyAccount is true only on the logged-in path, where the account screen is
+                // closed as well.
                 MyAccountScreen.instance.CloseFromLanguageScreen();
             }
             GameManager.Instance.SwitchTo(GameManager.GAMESTATE_CHAPTERS);

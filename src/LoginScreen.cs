@@ -10,7 +10,7 @@ using Facebook.Unity;
 
 /// <summary>
 /// Sign-in screen for email/password and Facebook accounts; a successful login switches the game to
-/// the Home scene and hides this screen.
+/// the chapter list and hides this screen.
 /// </summary>
 public class LoginScreen : MonoBehaviour
 {
@@ -105,10 +105,10 @@ public class LoginScreen : MonoBehaviour
         }
         // The loading panel stays up until the server response arrives.
         LoadingPanel.instance.EnableDisableObject(true);
-        _SignInWithWelsanoccount(strEmail, strPassword);
+        _SignInWithWelsanoAccount(strEmail, strPassword);
     }
 	 
-	private void _SignInWithWelsanoccount(string _email, string _pwd)
+	private void _SignInWithWelsanoAccount(string _email, string _pwd)
 	{
         var crh = new CSRequestHelper()
         {
@@ -193,11 +193,11 @@ public class LoginScreen : MonoBehaviour
         _LoginUserWithFB(accToken, fbID, fbEmail, fbUsername);
     }
 
-    private void HandleOnFacebookProfileError(int arg0)
+    private void HandleOnFacebookProfileError(int code)
     {
         FBManager.Instance.OnFacebookProfileLoaded -= LoginUserWithFB;
         FBManager.Instance.OnFacebookProfileError -= HandleOnFacebookProfileError;
-        Debug.Log("HandleOnFacebookProfileError = " + arg0);
+        Debug.Log("HandleOnFacebookProfileError = " + code);
     }
 
     private void _LoginUserWithFB(string accToken, string fbID, string fbEmail, string fbUsername)

@@ -267,8 +267,8 @@ public class MyAccountScreen : MonoBehaviour
 
                     ClientServerManager.SendServerCall<string>(crh, (response => {
 
-                        LoginResponse.RootObject loginResponse = JsonUtility.FromJson<LoginResponse.RootObject>(response);                        
-                        if (loginResponse.status=="success")
+                        LoginResponse.RootObject deleteResponse = JsonUtility.FromJson<LoginResponse.RootObject>(response);                        
+                        if (deleteResponse.status=="success")
                         {                                                        
                             OnUserDeleted();
                         }
@@ -291,7 +291,7 @@ public class MyAccountScreen : MonoBehaviour
     void OnUserDeleted()
     {
         // Local state is cleared before logout is broadcast and the scene switches, so the
-        // listeners and the Login scene see a reset user.
+        // listeners and the title screen see a reset user.
         GameManager.Instance.getGameData().ResetPersistentUser(false);
         ThirdParty.Facebook.FBManager.Instance.LogoutUser();
         ActionEvents.LogoutPlayer();
@@ -306,9 +306,9 @@ public class MyAccountScreen : MonoBehaviour
         if (GameManager.Instance.getGameData().GetUserId() != 0)
         {
             RectTransform rtParent = textMyInformation.transform.parent.GetComponent<RectTransform>();
-            Vector2 v = rtParent.sizeDelta;
-            v.y += 50;
-            rtParent.sizeDelta = v;
+            Vector2 size = rtParent.sizeDelta;
+            size.y += 50;
+            rtParent.sizeDelta = size;
         }
     }
     public void UpdateUserName(InputField inputField)

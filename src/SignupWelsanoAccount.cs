@@ -257,7 +257,7 @@ public class SignupWelsanoAccount : MonoBehaviour
       if (GameManager.Instance.getGameData().SetLoggedState(_responseObject))
       {
         // Facebook sign-up copies energy and ads data from the returned session before switching
-        // to the loader.
+        // to the chapter list.
         GameManager.Instance.getGameData().UpdateEnergyInfo(_responseObject.session.avatar.energy_daily,
           _responseObject.session.avatar.energy_premium);
 

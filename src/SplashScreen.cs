@@ -8,8 +8,8 @@ using Assets.Scripts.Api;
 using Assets.Scripts.Helpers;
 
 /// <summary>
-/// Splash screen that loads the remote big configuration and decides between the loader and
-/// authentication. logoId tracks the steps: 0 means first run, 1 means first logo shown, 2 means
+/// Splash screen that loads the remote big configuration and decides between the chapter list and
+/// the title screen. logoId tracks the steps: 0 means first run, 1 means first logo shown, 2 means
 /// replaced logo.
 /// </summary>
 public class SplashScreen : MonoBehaviour
@@ -118,14 +118,14 @@ public class SplashScreen : MonoBehaviour
       // clear cache if update
       if (_responseObject.payload.game.appCacheVersion != null)
       {
-        string appCacheCheck = string.Empty;
+        string savedAppCacheVersion = string.Empty;
         if (PlayerPrefs.HasKey("_payload_appCacheVersion"))
         {
-          appCacheCheck = PlayerPrefs.GetString("_payload_appCacheVersion");
+          savedAppCacheVersion = PlayerPrefs.GetString("_payload_appCacheVersion");
         }
         // A missing saved key compares against the empty string, so any non-null server version
         // clears the cache.
-        if (!_responseObject.payload.game.appCacheVersion.Equals(appCacheCheck))
+        if (!_responseObject.payload.game.appCacheVersion.Equals(savedAppCacheVersion))
         {
           AssetCache.instance.ClearAllCache();
         }
@@ -137,11 +137,11 @@ public class SplashScreen : MonoBehaviour
       // Check if needed to show any update popup
       if (!string.IsNullOrEmpty(_responseObject.payload.game.updateRequired))
       {
-        Dictionary<string, Asset> locTempAssetDict = new Dictionary<string, Asset>()
+        Dictionary<string, Asset> localizationAssets = new Dictionary<string, Asset>()
           { {"game_json_localize_"+ Utils.GetLocaleCode(), new Asset { srcUrl = RestApi.getAPI_downloadLocalization(), isExpirable = true, forceLocalFileName = "game_json_localize_" + Utils.GetLocaleCode() }} };
 
         // The localization is downloaded first, so the update popup can show translated text.
-        AssetCache.instance.EnqueueResAndWait(locTempAssetDict, (bool result) =>
+        AssetCache.instance.EnqueueResAndWait(localizationAssets, (bool result) =>
         {
           if (result)
           {

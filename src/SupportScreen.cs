@@ -106,8 +106,7 @@ public class SupportScreen : MonoBehaviour
     {
       GameObject faqObj = Spawner.Spawn("FAQ");
 
-      DisplayFAQQuestion dispQ = faqObj.GetComponent<DisplayFAQQuestion>();
-      dispQ.DisplayFAQData(faqList[i]);
+      faqObj.GetComponent<DisplayFAQQuestion>().DisplayFAQData(faqList[i]);
       // The row is parented after spawning, so position and scale are reset to match faqParent.
       faqObj.transform.SetParent(faqParent);
       faqObj.transform.localPosition = new Vector3(0.0f, 0.0f, 0.0f);
