@@ -115,8 +115,7 @@ public class GameData // NOTE : not a Unity Object
         // null until login or restore.
         authTokenHeader = new Dictionary<string, string> { { "Authorization", "Bearer " + AuthToken } };
 
-        // With no user object the account counts as a guest with empty name and email, and
-        // userId keeps its earlier value.
+        // With no user object the account counts as a guest with user id 0 and empty name and email.
         if (loginResponse.payload.user != null) { // user account empty if lo gged as guest
             IsGuestUser = loginResponse.payload.user.guest;
             // Only state 1 counts as a confirmed email.
@@ -125,6 +124,7 @@ public class GameData // NOTE : not a Unity Object
             EmailId = loginResponse.payload.user.email;
         } else {
             IsGuestUser = true;
+            userId = 0;
             isEmailConfirmed = false;
             Username = string.Empty;
             EmailId = string.Empty;

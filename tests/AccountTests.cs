@@ -158,6 +158,16 @@ public class AccountTests
         Assert.False(MergeSection.activeSelf);
         Assert.True(account.deleteAccountAllGames.gameObject.activeSelf);
 
+        Do("click MyAccountScreen.CloseClickEvent", "click ChapterScreen.SettingsButtonClickEvent", "click SettingsScreen.LogoutClickEvent");
+        PlayAsGuest();
+        OpenMyAccount();   // a guest after a logout, as on a fresh install: no Email line, the link section on
+        Assert.Equal("Your avatar ID: <b>" + Data.GetAvatarId() + "</b>\n\nVersion <b>" + Application.version + "</b>", account.textMyInformation.text);
+        Assert.True(MergeSection.activeSelf);
+        Assert.False(account.deleteAccountAllGames.gameObject.activeSelf);
+        Do("click MyAccountScreen.CloseClickEvent", "click ChapterScreen.SettingsButtonClickEvent", "click SettingsScreen.LogoutClickEvent",
+            "click TitleScreen.ConnectClickEvent", "type LoginScreen.inputEmailAddress kim@example.org",
+            "type LoginScreen.inputPassword secret", "click LoginScreen.SignInWithWelsanoAccountClickEvent");
+        OpenMyAccount();
         Do("toggle MyAccountScreen.deleteAccountAllGames on", "click MyAccountScreen.DeleteAccountClickEvent",
             "click PopupScreen.OnButtonClickEvent 1");
         Assert.StartsWith("TitleScreen:", Host.Show());
